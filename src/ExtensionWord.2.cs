@@ -12,28 +12,15 @@ using System.Timers;
 using System.Windows.Forms;
 using Microsoft.Office.Interop.Word;
 using Symenex.Common.WPF.Dialogs;
-using Symenex.Common.WPF.UI;
 using Symenex.GlobalResources;
 using Symenex.Helpers.Events;
 using Symenex.Helpers.Events.Arguments;
-using Symenex.IQ.Extensions.ExtensionXmlFilter;
-using Symenex.IQ.Extensions.IQAction;
 using Symenex.IQ.Extensions.Properties;
 using Symenex.Ribbon.Common;
-using Symenex.SettingsWindow.View.Custom.MainMenu.Comparison;
-using Symenex.SettingsWindow.View.Custom.MainMenu.Editing;
-using Symenex.SettingsWindow.View.Custom.MainMenu.Exports.Checklist;
-using Symenex.SettingsWindow.View.Custom.MainMenu.Exports.HandoutSettings;
-using Symenex.SettingsWindow.View.Custom.MainMenu.Exports.OutputSettings;
-using Symenex.SettingsWindow.View.Custom.MainMenu.Exports.QuickListSettings;
-using Symenex.SettingsWindow.View.Custom.MainMenu.Exports.Report;
-using Symenex.SettingsWindow.View.Custom.MainMenu.Exports.TextOnlyOutput.TextOnlySettings;
-using Symenex.SettingsWindow.View.Custom.MainMenu.Reading;
 using Document = Microsoft.Office.Interop.Word.Document;
 using ExportType = Symenex.GlobalResources.Strings.ExportType;
 using Timer = System.Timers.Timer;
 using System.Windows.Threading;
-using Symenex.IQ.Build.Actions;
 using Symenex.IQ.Build;
 using Symenex.Helpers.Interfaces;
 
@@ -375,7 +362,7 @@ namespace Symenex.IQ.Extensions
         public void InitializeDocumentIQ(DateTime dateTimeGetDataStart)
         {
             var domainEventsManager = _domainEvents.Value;
-            domainEventsManager.Raise(new DocumentScanRequestedArgs(_document.FullName, _document.Parent.UserName));
+            domainEventsManager.Raise(new DocumentScanRequestedArgs(_document.FullName, ((Microsoft.Office.Interop.Word.Application)_document.Parent).UserName));
 
             if (ProcessHelpers.Abort)
             {
@@ -633,7 +620,7 @@ namespace Symenex.IQ.Extensions
             System.Collections.Generic.Dictionary<int, bool> dictionaryTocParagraphIds = this.GetTocParagraphsPositionsIds(this._documentIQ, this._document, this._dictionaryWordParagraphById);
             this._dataObjectIQ.SetRunData("rd_dictionary_toc_paragraphs", dictionaryTocParagraphIds);
 
-            System.Collections.Generic.Dictionary<int, bool> dictionaryToaParagraphIds = this.GetToaParagraphsPositionsIds(this._documentIQ, this._document, this._dictionaryWordParagraphById);
+            System.Collections.Generic.Dictionary<int, bool> dictionaryToaParagraphIds = GetToaParagraphsPositionsIds(this._documentIQ, this._document, this._dictionaryWordParagraphById);
             this._dataObjectIQ.SetRunData("rd_dictionary_toa_paragraphs", dictionaryToaParagraphIds);
 
             this._dataObjectIQ.SetRunData("rd_documentfullname", this._document.FullName);

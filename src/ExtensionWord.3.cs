@@ -236,7 +236,7 @@ namespace Symenex.IQ.Extensions
             {
                 case eActionDataRequest.reloadLastRun:
                     ShowDefaultProgressBar();
-                    ProcessData(firstTimeLoad: true);
+                    ProcessData(boolForceAllParagraphs: true);
                     ProgressBarFinish();
                     break;
                 case eActionDataRequest.rerunAllAnalyzers:
@@ -249,7 +249,7 @@ namespace Symenex.IQ.Extensions
                         //Set this variable to true, other wise it will check to see if we should re-write the document to disk 
                         _preProcess.EnforceDoNotReload = true;
                         ShowDefaultProgressBar();
-                        ProcessData(firstTimeLoad: true);
+                        ProcessData(boolForceAllParagraphs: true);
                         ProgressBarFinish();
                     }
                     finally

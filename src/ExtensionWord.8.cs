@@ -14,12 +14,10 @@ using System.Xml.Serialization;
 using Symenex.Helpers;
 using Symenex.Helpers.Interfaces;
 using Symenex.IQ.Build;
-using Symenex.IQ.Build.Extensions;
 using Symenex.IQ.Build.Numbering;
 using Symenex.IQ.Extensions.Properties;
 using Microsoft.Office.Interop.Word;
-using Microsoft.Practices.ServiceLocation;
-using Symenex.IQ.Build.Events;
+using CommonServiceLocator;
 using WordApp = Microsoft.Office.Interop.Word.Application;
 
 namespace Symenex.IQ.Extensions

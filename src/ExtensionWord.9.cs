@@ -7,8 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Microsoft.Office.Interop.Word;
-using Symenex.Common.Extensions;
-using Symenex.Coordinator.Client;
 using Symenex.Helpers;
 using Symenex.Helpers.Events.Arguments;
 using Symenex.Helpers.Interfaces;
@@ -33,7 +31,6 @@ namespace Symenex.IQ.Extensions
 
         private delegate void SynchronizePanelDelegate(int intMilliseconds);
 
-        public event PropertyChangedEventHandler PropertyChanged;
 
         #region Events Methods
 

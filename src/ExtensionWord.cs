@@ -13,7 +13,6 @@ using System.Windows;
 using Symenex.Helpers;
 using Symenex.Helpers.Events;
 using wd = Microsoft.Office.Interop.Word;
-using wa = Symenex.IQ.Extensions.WordAddIn;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Linq;
@@ -24,13 +23,10 @@ using Symenex.IQ.Extensions.ApplicationEvents;
 using Symenex.Common.WPF.Dialogs;
 using System.Threading;
 using System.Collections;
-using Symenex.Common.WPF.Utility;
-using Symenex.IQ.Extensions.Ribbon;
 using Symenex.IQ.Extensions.AutoSave;
-using Symenex.IQ.Extensions.WordAddIn.Survey;
 using Symenex.Service.Coordinator.CoordinatorService;
+using CoordinatorService = Symenex.Service.Coordinator.CoordinatorService;
 using System.Collections.ObjectModel;
-using Symenex.Common.WPF.Pickers;
 
 namespace Symenex.IQ.Extensions
 {
@@ -169,7 +165,8 @@ namespace Symenex.IQ.Extensions
         private bool _isSynchActive = true;
         private bool _isSynchronizingPanel;
         public event EventHandler SelectionChanged;
-        public event PropertyChangedEventHandler PropertyChanged;
+        private PropertyChangedEventHandler ae;
+        public event PropertyChangedEventHandler PropertyChanged { add { ae += value; } remove { ae -= value; } }
         private bool _hadUntiedParagraph;
 
         /// <summary>
@@ -932,79 +929,6 @@ namespace Symenex.IQ.Extensions
 
 
 
-        /// <summary>
-        /// FUNCTION: AddToParagraphsChangedParagraphsBLRequested
-        /// USAGE: Every time the derived paragraph content changes, those changes are placed in the hashtable _hashtableParagraphsTouched.  
-        /// Those are maintained during each loop.  At the end of the loop, those derived paragraphs, held in the hashtable, are added to the paragraphsTouched 
-        /// list which is then sent to paragraph List that is processed by the pre-processors and subsequently rejoined with other paragraph items, associated with a given rule instance.
-        /// </summary>
-        /// <param name="hashtableParagraphsChanged"></param>
-        private void AddToParagraphsChangedParagraphsBLRequested(Hashtable hashtableParagraphsChanged)
-        {
-            System.Collections.IDictionaryEnumerator enumeratorTouched = _hashtableParagraphsTouched.GetEnumerator();
-            while (enumeratorTouched.MoveNext())
-            {
-                ParagraphIQ paragraphIQ = _documentIQ.ConvertWordParagraphToParagraphIQ(((DocumentUpdatedParagraphData)enumeratorTouched.Value).Id,
-                                ((DocumentUpdatedParagraphData)enumeratorTouched.Value).RangeStart,
-                                ((DocumentUpdatedParagraphData)enumeratorTouched.Value).RangeEnd);
-                if (!hashtableParagraphsChanged.ContainsKey(paragraphIQ))
-                {
-                    hashtableParagraphsChanged.Add(paragraphIQ, paragraphIQ);
-                }
-            }
-            // Keys are collected first and removed after the loop, because removing entries from a
-            // Hashtable while enumerating it throws.
-            List<string> listBLRequestRemove = new List<string>();
-            System.Collections.IDictionaryEnumerator enumeratorBLRequest = _hashtableParagraphsBLRequested.GetEnumerator();
-            while (enumeratorBLRequest.MoveNext())
-            {
-                string p = (string)enumeratorBLRequest.Key;
-                if (!hashtableParagraphsChanged.ContainsKey(p))
-                {
-                    hashtableParagraphsChanged.Add(p, new ParagraphBlockIQ(p));
-                }
-                listBLRequestRemove.Add((string)enumeratorBLRequest.Key);
-            }
-            foreach (string s in listBLRequestRemove)
-            {
-                _hashtableParagraphsBLRequested.Remove(s);
-            }
-            _hashtableParagraphsTouched.Clear();
-        }
-
-        /// <summary>
-        /// The list argument is not read here; only whether the changed set is non-empty decides
-        /// the result.
-        /// </summary>
-        private bool CheckIfParagraphsChangedExists(Hashtable hashtableParagraphsChanged, List<string> listStringLastParagraphsChanged)
-        {
-            if (hashtableParagraphsChanged.Count != 0)
-            {
-                return true;
-            }
-            return false;
-        }
-        
-        /// <summary>
-        /// Looks at the instance cache field, not the argument. Returns true if any cached result
-        /// is still waiting for its first load, and false when the cache is empty.
-        /// </summary>
-        private bool CheckIfAnyFirstLoad(Dictionary<string, DataResultDated> dictionaryResults)
-        {
-            bool boolFirstLoad = false;
-            using (var enumerator = _dictionaryResultCache.GetEnumerator())
-            {
-                while (enumerator.MoveNext())
-                {
-                    var pair = enumerator.Current;
-                    if (pair.Value.DataResultData.FirstLoad)
-                    {
-                        boolFirstLoad = true;
-                    }
-                }
-            }
-            return boolFirstLoad;
-        }
         #endregion
 
         #region Win32

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Symenex.IQ.Build;
-using Symenex.Coordinator.Client;
 
 namespace Symenex.IQ.Extensions
 {

@@ -51,7 +51,7 @@ namespace Symenex.IQ.Extensions.APICommunication
         {
             get
             {
-                return Source.Document;
+                return (Document)Source.Document;
 
             }
         }
