@@ -458,6 +458,22 @@ namespace Symenex.IQ.Extensions
             SetCloseEventIssued();
         }
 
+        /// <summary>
+        /// Raises Close once for the life of this instance.
+        /// </summary>
+        private void SetCloseEventIssued()
+        {
+            if (!_closeEventIssued)
+            {
+                _closeEventIssued = true;
+                CloseEventHandler handler = Close;
+                if (handler != null)
+                {
+                    handler(this, EventArgs.Empty);
+                }
+            }
+        }
+
         private void progressContext_mergeDocumentsCancelClicked(object sender, EventArgs e)
         {
             ProcessHelpers.Abort = true;

@@ -564,6 +564,34 @@ namespace Symenex.IQ.Extensions
             return new int[] { intStart, intEnd };
         }
 
+        /// <summary>
+        /// Builds the map of Word characters that the paragraph's cached text does not hold: each
+        /// field's begin mark, code and separator before its result and its end mark after it
+        /// (fields inside a tracked deletion are left to the deletion), then the tracked deletions
+        /// themselves. Keys are offsets in the cached text from rangeStart.
+        /// </summary>
+        private static SortedList<int, RangeCorrection> CreateRangeCorrectionMap(Range storyRange, List<int[]> listRangeDeletedCorrection, int rangeStart)
+        {
+            SortedList<int, RangeCorrection> sortedListRangeCorrectionMap = new SortedList<int, RangeCorrection>();
+            int intHiddenBefore = 0;
+            foreach (Field field in storyRange.Fields)
+            {
+                int intFieldStart = field.Code.Start - 1 - rangeStart;
+                if (CheckIfFieldIsInTrackingChangesDeletedRange(listRangeDeletedCorrection, intFieldStart))
+                {
+                    continue;
+                }
+                int intCodeLength = field.Result.Start - field.Code.Start + 1;
+                AddRangeCorrection(sortedListRangeCorrectionMap, intFieldStart - intHiddenBefore, intCodeLength);
+                intHiddenBefore += intCodeLength;
+                AddRangeCorrection(sortedListRangeCorrectionMap, field.Result.End - rangeStart - intHiddenBefore, 1);
+                intHiddenBefore += 1;
+            }
+            UpdateListRangeDeletedCorrectionToAbsoluteRanges(sortedListRangeCorrectionMap, listRangeDeletedCorrection);
+            UpdateSortedListRangeCorrectionMapWithListRangeDeleteCorrectionValues(listRangeDeletedCorrection, sortedListRangeCorrectionMap);
+            return sortedListRangeCorrectionMap;
+        }
+
         private static void UpdateSortedListRangeCorrectionMapWithListRangeDeleteCorrectionValues(List<int[]> listRangeDeletedCorrection, SortedList<int, RangeCorrection> sortedListRangeCorrectionMap)
         {
             // Each deleted run is merged into the map at its key. An existing entry gains the

@@ -251,6 +251,64 @@ namespace Symenex.IQ.Extensions
             return wordInstanceId;
         }
 
+        /// <summary>
+        /// The document's name with the split token taken out, as it stands in document keys.
+        /// </summary>
+        private string GetCurrentDocumentNameAdjusted()
+        {
+            if (string.IsNullOrEmpty(_stringDocumentNameAdjusted))
+            {
+                _stringDocumentNameAdjusted = _document.Name.Replace(Filters.LINK_TERM_DEFINITION_SPLIT_TOKEN, '_');
+            }
+            return _stringDocumentNameAdjusted;
+        }
+
+        /// <summary>
+        /// Answers the requests that other documents send through the coordinator: "DocumentName"
+        /// (this document's key), and, when this document is the target, "GetTerms" (a
+        /// "[DocumentName]" row in place of the request, then a row for each defined term, in the
+        /// order GetLinkedTermsDefinitions reads them) and "VerifyDocumentOnCorruption".
+        /// </summary>
+        private void _coordinatorClient_CoordinatorCommunicate(ref CoordinatorData coordinatorData)
+        {
+            if (_isDisposed || _document == null || coordinatorData.Data == null || coordinatorData.Data.Count == 0)
+            {
+                return;
+            }
+            switch (coordinatorData.Data[0])
+            {
+                case "DocumentName":
+                    _stringintWordInstanceHash = GetCurrentWordInstanceId();
+                    _getDocumentNameResult = CreateDocumentKey(_stringintWordInstanceHash, GetCurrentDocumentNameAdjusted());
+                    coordinatorData.Data.Add(_getDocumentNameResult);
+                    break;
+                case "GetTerms":
+                    if (coordinatorData.TargetId == CurrentDocumentKey)
+                    {
+                        string split = Filters.LINK_TERM_DEFINITION_SPLIT_TOKEN.ToString();
+                        Dictionary<string, GroupWordsIQ> dictionaryDefinitions = _dataObjectIQ.GetRunData(PreProcess.RUN_DATA_TERMS_DEFINED) as Dictionary<string, GroupWordsIQ> ?? new Dictionary<string, GroupWordsIQ>();
+                        _getDefinedTermsResult = dictionaryDefinitions.Keys.Select(stringTerm => string.Join(split, _document.FullName, GetCurrentDocumentNameAdjusted(), string.Empty, string.Empty, string.Empty,
+                            "\"", stringTerm, stringTerm, "\"", "SE", string.Empty, string.Empty)).ToList();
+                        coordinatorData.Data[0] = string.Format("[{0}]", GetCurrentDocumentNameAdjusted());
+                        coordinatorData.Data.AddRange(_getDefinedTermsResult);
+                    }
+                    break;
+                case "VerifyDocumentOnCorruption":
+                    if (coordinatorData.TargetId == CurrentDocumentKey)
+                    {
+                        try
+                        {
+                            TryGetDocumentXML(_document);
+                        }
+                        catch (CorruptedDocumentException)
+                        {
+                            coordinatorData.Data.Add(_coordinatorCorruptedDocumentExceptionMessage);
+                        }
+                    }
+                    break;
+            }
+        }
+
         public bool VerifyLinkedDocumentOnCorruption(string stringWordInstanceId, string stringDocumentNameAdjusted, string stringDocumentID)
         {
             string linkedDocumentKey = CreateDocumentKey(stringWordInstanceId, stringDocumentNameAdjusted);

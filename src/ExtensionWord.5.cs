@@ -49,7 +49,7 @@ namespace Symenex.IQ.Extensions
             {
                 // The range is released in every case, including the throw path, so the COM
                 // reference is never held past this call.
-                Marshal.ReleaseComObject(range);
+                if (Marshal.IsComObject(range)) Marshal.ReleaseComObject(range);
             }
         }
 

@@ -279,7 +279,7 @@ namespace Symenex.IQ.Extensions
                     // From here on only the Paragraph objects are used, not the selection range.
                     // The range is released early so the COM object is not held across the rest of
                     // the processing.
-                    Marshal.ReleaseComObject(rangeSelected);  // THIS IS BEING CREATED HERE NO NEED TO KEEP THE OBJECT
+                    if (Marshal.IsComObject(rangeSelected)) Marshal.ReleaseComObject(rangeSelected);  // THIS IS BEING CREATED HERE NO NEED TO KEEP THE OBJECT
 
                     // With no end found, the block shrinks to the start paragraph alone.
                     // GetSelectedParagraphList therefore always gets two bounds.

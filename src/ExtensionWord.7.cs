@@ -472,7 +472,7 @@ namespace Symenex.IQ.Extensions
         /// <summary>
         ///     Synchronizes the panel with the latest parsed data.
         /// </summary>
-        public void SynchronizePanel(int intInterval)
+        public void SynchronizePanel(int intInterval = 500)
         {
             //Multi Thread support
 

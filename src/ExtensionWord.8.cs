@@ -24,6 +24,7 @@ namespace Symenex.IQ.Extensions
 {
     public partial class ExtensionWord : IDisposable, INotifyPropertyChanged, ICloseable, IWordRangeHelper
     {
+        private EventHandler ad;
         public event EventHandler ScanCompleted
         {
             add { ad += value; }

@@ -245,7 +245,7 @@ namespace Symenex.IQ.Extensions
             // stale RCW is not kept alive for the closed document.
             if (_document != null && _word != null)
             {
-                Marshal.ReleaseComObject(_document);
+                if (Marshal.IsComObject(_document)) Marshal.ReleaseComObject(_document);
                 _document = _word.ActiveDocument;
             }
 
@@ -303,7 +303,7 @@ namespace Symenex.IQ.Extensions
 
         public void ReleaseRange(wd.Range range)
         {
-            Marshal.ReleaseComObject(range);
+            if (Marshal.IsComObject(range)) Marshal.ReleaseComObject(range);
         }
 
         /// <summary>
@@ -321,7 +321,7 @@ namespace Symenex.IQ.Extensions
             {
                 for (int i = paragraphIds.Count - 1; i >= 0; i--)
                 {
-                    Marshal.ReleaseComObject(paragraphCache[paragraphIds[i]]);
+                    if (Marshal.IsComObject(paragraphCache[paragraphIds[i]])) Marshal.ReleaseComObject(paragraphCache[paragraphIds[i]]);
                 }
             }
             catch (Exception)

@@ -41,7 +41,7 @@ namespace Symenex.IQ.Extensions
 
                     // The old COM object is released as soon as it is replaced, so Word does not
                     // keep one object per visited paragraph.
-                    Marshal.ReleaseComObject(_paragraphs[storyType]);
+                    if (Marshal.IsComObject(_paragraphs[storyType])) Marshal.ReleaseComObject(_paragraphs[storyType]);
                     _paragraphs[storyType] = paragraph;
 
                     // If walking back returns null, the paragraph is fetched directly by index.
@@ -55,7 +55,7 @@ namespace Symenex.IQ.Extensions
                     Paragraph paragraph
                         = (Paragraph)_paragraphs[storyType].Next(ref lngJump);
 
-                    Marshal.ReleaseComObject(_paragraphs[storyType]);
+                    if (Marshal.IsComObject(_paragraphs[storyType])) Marshal.ReleaseComObject(_paragraphs[storyType]);
                     _paragraphs[storyType] = paragraph;
                     
                 }
@@ -76,7 +76,7 @@ namespace Symenex.IQ.Extensions
             {
                 foreach (KeyValuePair<WdStoryType, Paragraph> paragraph in _paragraphs)
                 {
-                    Marshal.ReleaseComObject(paragraph.Value);
+                    if (Marshal.IsComObject(paragraph.Value)) Marshal.ReleaseComObject(paragraph.Value);
                 }
                 _paragraphs.Clear();
             }

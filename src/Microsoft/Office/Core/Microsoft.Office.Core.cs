@@ -55,4 +55,50 @@ namespace Microsoft.Office.Core
             "d50a3a")]
         new System.Collections.IEnumerator GetEnumerator();
     }
+
+    /// <summary>
+    /// Base of Office's dual interfaces (Application and Creator, DispIds 0x60020000 and up); no
+    /// member of it is used.
+    /// </summary>
+    [System.Runtime.InteropServices.ComImportAttribute()]
+    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
+    [System.Runtime.InteropServices.GuidAttribute("000C0300-0000-0000-C000-000000000046")]
+    public interface _IMsoDispObj {
+    }
+
+    /// <summary>
+    /// One custom XML part stored in the document package. Declared with the GUID and DispIds of
+    /// Office's _CustomXMLPart interface.
+    /// </summary>
+    [System.Runtime.InteropServices.ComImportAttribute()]
+    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
+    [System.Runtime.InteropServices.GuidAttribute("000CDB05-0000-0000-C000-000000000046")]
+    public interface CustomXMLPart : Microsoft.Office.Core._IMsoDispObj {
+
+        /// <summary>
+        /// The part's whole XML text.
+        /// </summary>
+        [System.Runtime.InteropServices.DispIdAttribute(1610809351)]
+        string XML {
+            [System.Runtime.InteropServices.DispIdAttribute(1610809351)]
+            [return: System.Runtime.InteropServices.MarshalAsAttribute(UnmanagedType.BStr)]
+            get;
+        }
+
+        /// <summary>
+        /// Removes the part from the document.
+        /// </summary>
+        [System.Runtime.InteropServices.DispIdAttribute(1610809353)]
+        void Delete();
+    }
+
+    /// <summary>
+    /// The parts collection as the PIA exposes it (Document.CustomXMLParts); its members are those of
+    /// _CustomXMLParts, whose GUID it shares.
+    /// </summary>
+    [System.Runtime.InteropServices.ComImportAttribute()]
+    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
+    [System.Runtime.InteropServices.GuidAttribute("000CDB09-0000-0000-C000-000000000046")]
+    public interface CustomXMLParts : Microsoft.Office.Core._CustomXMLParts {
+    }
 }
