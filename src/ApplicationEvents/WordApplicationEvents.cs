@@ -154,8 +154,9 @@ namespace Symenex.IQ.Extensions.ApplicationEvents
         }
 
         /// <summary>
-        /// Forgets everything recorded about earlier selections (a new document is being edited).
-        /// The ignore and block flags stay as their owners set them.
+        /// Forgets everything recorded about earlier selections (a new document is being edited),
+        /// as when new: no story either, so the next selection only records its story. The ignore
+        /// and block flags stay as their owners set them.
         /// </summary>
         public void Reset()
         {
@@ -163,7 +164,7 @@ namespace Symenex.IQ.Extensions.ApplicationEvents
             PreviouslySelectedParagraphs = null;
             PreviouslySelectedParagraphsRangeStart = 0;
             PreviouslySelectedParagraphsRangeEnd = 0;
-            PreviouslySelectedStoryType = WdStoryType.wdMainTextStory;
+            PreviouslySelectedStoryType = default(WdStoryType);
             _wasKeyOutsideDocument = false;
         }
 

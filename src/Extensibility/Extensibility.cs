@@ -6,7 +6,6 @@ namespace Extensibility
     /// <summary>
     /// How the host loaded the add-in (the ConnectMode of OnConnection).
     /// </summary>
-    [TypeIdentifier("AC0714F2-3D04-11D1-AE7D-00A0C90F26F4", "Extensibility.ext_ConnectMode")]
     public enum ext_ConnectMode {
         ext_cm_AfterStartup = 0,
         ext_cm_Startup = 1,
@@ -19,7 +18,6 @@ namespace Extensibility
     /// <summary>
     /// Why the host is unloading the add-in (the RemoveMode of OnDisconnection).
     /// </summary>
-    [TypeIdentifier("AC0714F2-3D04-11D1-AE7D-00A0C90F26F4", "Extensibility.ext_DisconnectMode")]
     public enum ext_DisconnectMode {
         ext_dm_HostShutdown = 0,
         ext_dm_UserClosed = 1,
@@ -31,7 +29,7 @@ namespace Extensibility
     /// The interface an Office COM add-in implements; the host calls it as the add-in is loaded,
     /// notified and unloaded. custom is a SAFEARRAY of VARIANTs that hosts leave empty.
     /// </summary>
-    [ComImport, TypeIdentifier, Guid("B65AD801-ABAF-11D0-BB8B-00A0C90F2744")]
+    [ComImport, Guid("B65AD801-ABAF-11D0-BB8B-00A0C90F2744")]
     public interface IDTExtensibility2 {
 
         /// <summary>

@@ -5,11 +5,10 @@ namespace Microsoft.Office.Core
     
     
     /// <summary>
-    /// ComImport with TypeIdentifier makes this interface stand for the Office interface with the
-    /// same GUID. Only the members declared here can be called.
+    /// ComImport with the GUID makes this interface stand for the Office interface with the same
+    /// GUID. Only the members declared here can be called.
     /// </summary>
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("000CDB09-0000-0000-C000-000000000046")]
     public interface _CustomXMLParts : Microsoft.Office.Core._IMsoDispObj, IEnumerable {
         
@@ -61,7 +60,6 @@ namespace Microsoft.Office.Core
     /// member of it is used.
     /// </summary>
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("000C0300-0000-0000-C000-000000000046")]
     public interface _IMsoDispObj {
     }
@@ -71,7 +69,6 @@ namespace Microsoft.Office.Core
     /// Office's _CustomXMLPart interface.
     /// </summary>
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("000CDB05-0000-0000-C000-000000000046")]
     public interface CustomXMLPart : Microsoft.Office.Core._IMsoDispObj {
 
@@ -97,7 +94,6 @@ namespace Microsoft.Office.Core
     /// _CustomXMLParts, whose GUID it shares.
     /// </summary>
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("000CDB09-0000-0000-C000-000000000046")]
     public interface CustomXMLParts : Microsoft.Office.Core._CustomXMLParts {
     }

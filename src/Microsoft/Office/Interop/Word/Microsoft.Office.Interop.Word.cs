@@ -3,12 +3,9 @@ namespace Microsoft.Office.Interop.Word
     using System.Runtime.InteropServices;
 
     /// <summary>
-    /// The scope and name in TypeIdentifier make this delegate equivalent to the type of that name
-    /// in the type library with the given GUID. That equivalence lets it subscribe to Word's window
-    /// selection change event. The Selection arrives marshaled as a COM interface.
+    /// The handler of Word's window selection change event. The Selection arrives marshaled as a
+    /// COM interface.
     /// </summary>
-    [System.Runtime.InteropServices.TypeIdentifier("00020905-0000-0000-c000"+
-        "-000000000046", "Microsoft.Office.Interop.Word.ApplicationEvents2_WindowSelectionChangeEventHandler")]
     public delegate void ApplicationEvents2_WindowSelectionChangeEventHandler([System.Runtime.InteropServices.In()] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)] Selection Sel);
 
     /// <summary>
@@ -16,7 +13,6 @@ namespace Microsoft.Office.Interop.Word
     /// </summary>
     [System.Reflection.DefaultMemberAttribute("Range")]
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeIdentifier()]
     [System.Runtime.InteropServices.GuidAttribute("0002094E-0000-0000-C000-000000000046")]
     public interface Cell {
         
@@ -32,7 +28,6 @@ namespace Microsoft.Office.Interop.Word
     /// Word collections are indexed from 1, so valid Index values run from 1 to Count.
     /// </summary>
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("0002094A-0000-0000-C000-000000000046")]
     public interface Cells : System.Collections.IEnumerable {
         
@@ -50,7 +45,6 @@ namespace Microsoft.Office.Interop.Word
         }
     }
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("0002093D-0000-0000-C000-000000000046")]
     public interface Comment {
         
@@ -80,7 +74,6 @@ namespace Microsoft.Office.Interop.Word
     }
 
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("00020940-0000-0000-C000-000000000046")]
     public interface Comments : System.Collections.IEnumerable {
         
@@ -109,7 +102,6 @@ namespace Microsoft.Office.Interop.Word
         Microsoft.Office.Interop.Word.Comment Add([System.Runtime.InteropServices.In()] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)] Microsoft.Office.Interop.Word.Range Range, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.Optional()] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)] ref object Text);
     }
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("EE95AFE3-3026-4172-B078-0E79DAB5CC3D")]
     public interface ContentControl {
         
@@ -146,7 +138,6 @@ namespace Microsoft.Office.Interop.Word
     }
 
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("804CD967-F83B-432D-9446-C61A45CFEFF0")]
     public interface ContentControls : System.Collections.IEnumerable {
         
@@ -180,7 +171,6 @@ namespace Microsoft.Office.Interop.Word
 
     [System.Reflection.DefaultMemberAttribute("Type")]
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("000209B8-0000-0000-C000-000000000046")]
     public interface Dialog {
         
@@ -193,7 +183,6 @@ namespace Microsoft.Office.Interop.Word
     }
 
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("00020910-0000-0000-C000-000000000046")]
     public interface Dialogs : System.Collections.IEnumerable {
         
@@ -211,7 +200,6 @@ namespace Microsoft.Office.Interop.Word
 
     [System.Reflection.DefaultMemberAttribute("Item")]
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("0002096C-0000-0000-C000-000000000046")]
     public interface Documents : System.Collections.IEnumerable {
         
@@ -228,7 +216,6 @@ namespace Microsoft.Office.Interop.Word
     /// </summary>
     [System.Reflection.DefaultMemberAttribute("Code")]
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("0002092F-0000-0000-C000-000000000046")]
     public interface Field {
 
@@ -280,7 +267,6 @@ namespace Microsoft.Office.Interop.Word
         }
     }
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("00020930-0000-0000-C000-000000000046")]
     public interface Fields : System.Collections.IEnumerable {
         
@@ -301,7 +287,6 @@ namespace Microsoft.Office.Interop.Word
         }
     }
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("000209A8-0000-0000-C000-000000000046")]
     public interface InlineShape {
         
@@ -313,7 +298,6 @@ namespace Microsoft.Office.Interop.Word
         }
     }
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("000209A9-0000-0000-C000-000000000046")]
     public interface InlineShapes : System.Collections.IEnumerable {
         
@@ -334,7 +318,6 @@ namespace Microsoft.Office.Interop.Word
         }
     }
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("000209B7-0000-0000-C000-000000000046")]
     public interface Options {
         
@@ -388,7 +371,6 @@ namespace Microsoft.Office.Interop.Word
     /// DefaultMember names Range, the member with DispId 0.
     /// </summary>
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("00020957-0000-0000-C000-000000000046")]
     [System.Reflection.DefaultMemberAttribute("Range")]
     public interface Paragraph {
@@ -430,7 +412,6 @@ namespace Microsoft.Office.Interop.Word
         }
     }
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("00020958-0000-0000-C000-000000000046")]
     public interface Paragraphs : System.Collections.IEnumerable {
         
@@ -467,7 +448,7 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// Word's application object. DispIds are those of Word's _Application dual interface.
     /// </summary>
-    [ComImport, TypeIdentifier, Guid("00020970-0000-0000-C000-000000000046")]
+    [ComImport, Guid("00020970-0000-0000-C000-000000000046")]
     public interface _Application {
 
         [DispId(3)]
@@ -514,7 +495,7 @@ namespace Microsoft.Office.Interop.Word
     /// The application interface as the PIA exposes it: _Application plus its event source, so that
     /// a subscriber can cast it to ApplicationEvents2_Event. It has no members of its own.
     /// </summary>
-    [ComImport, TypeIdentifier, Guid("00020970-0000-0000-C000-000000000046")]
+    [ComImport, Guid("00020970-0000-0000-C000-000000000046")]
     public interface Application : _Application, ApplicationEvents2_Event {
     }
 
@@ -522,7 +503,7 @@ namespace Microsoft.Office.Interop.Word
     /// Word's outgoing (source) interface for application events. Only WindowSelectionChange, DispId
     /// 12, is declared; the event provider below connects handlers to it.
     /// </summary>
-    [ComImport, TypeIdentifier, Guid("000209FE-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    [ComImport, Guid("000209FE-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface ApplicationEvents2 {
 
         [DispId(12)]
@@ -534,7 +515,6 @@ namespace Microsoft.Office.Interop.Word
     /// adding a handler makes the runtime create ApplicationEvents2_EventProvider for it.
     /// </summary>
     [ComEventInterface(typeof(ApplicationEvents2), typeof(ApplicationEvents2_EventProvider))]
-    [TypeIdentifier("00020905-0000-0000-C000-000000000046", "Microsoft.Office.Interop.Word.ApplicationEvents2_Event")]
     public interface ApplicationEvents2_Event {
 
         event ApplicationEvents2_WindowSelectionChangeEventHandler WindowSelectionChange;
@@ -561,7 +541,7 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// A Word document, declared with the GUID and DispIds of Word's _Document interface.
     /// </summary>
-    [ComImport, TypeIdentifier, Guid("0002096B-0000-0000-C000-000000000046")]
+    [ComImport, Guid("0002096B-0000-0000-C000-000000000046")]
     public interface Document {
 
         [DispId(0)]
@@ -642,7 +622,7 @@ namespace Microsoft.Office.Interop.Word
         Range Range([In, Optional, MarshalAs(UnmanagedType.Struct)] ref object Start, [In, Optional, MarshalAs(UnmanagedType.Struct)] ref object End);
     }
 
-    [ComImport, TypeIdentifier, Guid("00020962-0000-0000-C000-000000000046")]
+    [ComImport, Guid("00020962-0000-0000-C000-000000000046")]
     public interface Window {
 
         [DispId(14)]
@@ -658,7 +638,7 @@ namespace Microsoft.Office.Interop.Word
         void ScrollIntoView([In, MarshalAs(UnmanagedType.IDispatch)] object obj, [In, Optional, MarshalAs(UnmanagedType.Struct)] ref object Start);
     }
 
-    [ComImport, TypeIdentifier, Guid("000209A5-0000-0000-C000-000000000046")]
+    [ComImport, Guid("000209A5-0000-0000-C000-000000000046")]
     public interface View {
 
         [DispId(3)]
@@ -674,7 +654,7 @@ namespace Microsoft.Office.Interop.Word
         bool ReadingLayout { [DispId(45)] get; }
     }
 
-    [ComImport, TypeIdentifier, Guid("00020975-0000-0000-C000-000000000046")]
+    [ComImport, Guid("00020975-0000-0000-C000-000000000046")]
     public interface Selection {
 
         [DispId(0)]
@@ -697,7 +677,7 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// The document's stories, indexed by story type (main text, footnotes, endnotes, ...).
     /// </summary>
-    [ComImport, TypeIdentifier, Guid("0002098C-0000-0000-C000-000000000046")]
+    [ComImport, Guid("0002098C-0000-0000-C000-000000000046")]
     public interface StoryRanges : System.Collections.IEnumerable {
 
         [DispId(0)]
@@ -707,7 +687,7 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// A contiguous span of one story. Start and End are character positions in that story.
     /// </summary>
-    [ComImport, TypeIdentifier, Guid("0002095E-0000-0000-C000-000000000046")]
+    [ComImport, Guid("0002095E-0000-0000-C000-000000000046")]
     [System.Reflection.DefaultMember("Text")]
     public interface Range {
 
@@ -798,7 +778,7 @@ namespace Microsoft.Office.Interop.Word
         void InsertXML([In, MarshalAs(UnmanagedType.BStr)] string XML, [In, Optional, MarshalAs(UnmanagedType.Struct)] ref object Transform);
     }
 
-    [ComImport, TypeIdentifier, Guid("0002094D-0000-0000-C000-000000000046")]
+    [ComImport, Guid("0002094D-0000-0000-C000-000000000046")]
     public interface Tables : System.Collections.IEnumerable {
 
         [DispId(2)]
@@ -808,7 +788,7 @@ namespace Microsoft.Office.Interop.Word
         Table this[[In] int Index] { [DispId(0)] [return: MarshalAs(UnmanagedType.Interface)] get; }
     }
 
-    [ComImport, TypeIdentifier, Guid("00020951-0000-0000-C000-000000000046")]
+    [ComImport, Guid("00020951-0000-0000-C000-000000000046")]
     [System.Reflection.DefaultMember("Range")]
     public interface Table {
 
@@ -822,7 +802,7 @@ namespace Microsoft.Office.Interop.Word
         int NestingLevel { [DispId(108)] get; }
     }
 
-    [ComImport, TypeIdentifier, Guid("0002094C-0000-0000-C000-000000000046")]
+    [ComImport, Guid("0002094C-0000-0000-C000-000000000046")]
     public interface Rows : System.Collections.IEnumerable {
 
         [DispId(0)]
@@ -836,7 +816,7 @@ namespace Microsoft.Office.Interop.Word
         Row Add([In, Optional, MarshalAs(UnmanagedType.Struct)] ref object BeforeRow);
     }
 
-    [ComImport, TypeIdentifier, Guid("00020950-0000-0000-C000-000000000046")]
+    [ComImport, Guid("00020950-0000-0000-C000-000000000046")]
     [System.Reflection.DefaultMember("Range")]
     public interface Row {
 
@@ -850,7 +830,7 @@ namespace Microsoft.Office.Interop.Word
         void Delete();
     }
 
-    [ComImport, TypeIdentifier, Guid("00020952-0000-0000-C000-000000000046")]
+    [ComImport, Guid("00020952-0000-0000-C000-000000000046")]
     public interface Font {
 
         /// <summary>
@@ -860,7 +840,7 @@ namespace Microsoft.Office.Interop.Word
         int Hidden { [DispId(132)] get; }
     }
 
-    [ComImport, TypeIdentifier, Guid("000209C0-0000-0000-C000-000000000046")]
+    [ComImport, Guid("000209C0-0000-0000-C000-000000000046")]
     public interface ListFormat {
 
         [DispId(70)]
@@ -888,11 +868,11 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// A list's numbering definition; the code only passes it from one ListFormat to another.
     /// </summary>
-    [ComImport, TypeIdentifier, Guid("0002098F-0000-0000-C000-000000000046")]
+    [ComImport, Guid("0002098F-0000-0000-C000-000000000046")]
     public interface ListTemplate {
     }
 
-    [ComImport, TypeIdentifier, Guid("00020939-0000-0000-C000-000000000046")]
+    [ComImport, Guid("00020939-0000-0000-C000-000000000046")]
     public interface TextRetrievalMode {
 
         /// <summary>
@@ -902,7 +882,7 @@ namespace Microsoft.Office.Interop.Word
         bool IncludeFieldCodes { [DispId(3)] [param: In] set; }
     }
 
-    [ComImport, TypeIdentifier, Guid("00020913-0000-0000-C000-000000000046")]
+    [ComImport, Guid("00020913-0000-0000-C000-000000000046")]
     public interface TableOfContents {
 
         [DispId(9)]
@@ -912,7 +892,7 @@ namespace Microsoft.Office.Interop.Word
         void Update();
     }
 
-    [ComImport, TypeIdentifier, Guid("00020914-0000-0000-C000-000000000046")]
+    [ComImport, Guid("00020914-0000-0000-C000-000000000046")]
     public interface TablesOfContents : System.Collections.IEnumerable {
 
         [DispId(1)]
@@ -922,21 +902,21 @@ namespace Microsoft.Office.Interop.Word
         TableOfContents this[[In] int Index] { [DispId(0)] [return: MarshalAs(UnmanagedType.Interface)] get; }
     }
 
-    [ComImport, TypeIdentifier, Guid("00020911-0000-0000-C000-000000000046")]
+    [ComImport, Guid("00020911-0000-0000-C000-000000000046")]
     public interface TableOfAuthorities {
 
         [DispId(11)]
         Range Range { [DispId(11)] [return: MarshalAs(UnmanagedType.Interface)] get; }
     }
 
-    [ComImport, TypeIdentifier, Guid("00020912-0000-0000-C000-000000000046")]
+    [ComImport, Guid("00020912-0000-0000-C000-000000000046")]
     public interface TablesOfAuthorities : System.Collections.IEnumerable {
 
         [DispId(1)]
         int Count { [DispId(1)] get; }
     }
 
-    [ComImport, TypeIdentifier, Guid("E598E358-2852-42D4-8775-160BD91B7244")]
+    [ComImport, Guid("E598E358-2852-42D4-8775-160BD91B7244")]
     public interface UndoRecord {
 
         [DispId(1)]
@@ -949,52 +929,37 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// Word's Rectangle (a piece of a page's layout); only named by an alias, no members are used.
     /// </summary>
-    [ComImport, TypeIdentifier, Guid("ADD4EDF3-2F33-4734-9CE6-D476097C5ADA")]
+    [ComImport, Guid("ADD4EDF3-2F33-4734-9CE6-D476097C5ADA")]
     public interface Rectangle {
     }
 
-    [TypeIdentifier("00020905-0000-0000-C000-000000000046", "Microsoft.Office.Interop.Word.WdStoryType")]
     public enum WdStoryType { wdMainTextStory = 1, wdFootnotesStory = 2, wdEndnotesStory = 3 }
 
-    [TypeIdentifier("00020905-0000-0000-C000-000000000046", "Microsoft.Office.Interop.Word.WdProtectionType")]
     public enum WdProtectionType { wdNoProtection = -1, wdAllowOnlyRevisions = 0, wdAllowOnlyComments = 1, wdAllowOnlyFormFields = 2, wdAllowOnlyReading = 3 }
 
-    [TypeIdentifier("00020905-0000-0000-C000-000000000046", "Microsoft.Office.Interop.Word.WdInformation")]
     public enum WdInformation { wdActiveEndAdjustedPageNumber = 1, wdActiveEndSectionNumber = 2, wdActiveEndPageNumber = 3 }
 
-    [TypeIdentifier("00020905-0000-0000-C000-000000000046", "Microsoft.Office.Interop.Word.WdRevisionsView")]
     public enum WdRevisionsView { wdRevisionsViewFinal = 0 }
 
-    [TypeIdentifier("00020905-0000-0000-C000-000000000046", "Microsoft.Office.Interop.Word.WdRevisionsMarkup")]
     public enum WdRevisionsMarkup { wdRevisionsMarkupNone = 0 }
 
-    [TypeIdentifier("00020905-0000-0000-C000-000000000046", "Microsoft.Office.Interop.Word.WdContentControlType")]
     public enum WdContentControlType { wdContentControlRichText = 0 }
 
-    [TypeIdentifier("00020905-0000-0000-C000-000000000046", "Microsoft.Office.Interop.Word.WdUnits")]
     public enum WdUnits { wdCharacter = 1 }
 
-    [TypeIdentifier("00020905-0000-0000-C000-000000000046", "Microsoft.Office.Interop.Word.WdFieldType")]
     public enum WdFieldType { wdFieldTOC = 13, wdFieldTOA = 73 }
 
-    [TypeIdentifier("00020905-0000-0000-C000-000000000046", "Microsoft.Office.Interop.Word.WdFieldKind")]
     public enum WdFieldKind { wdFieldKindNone = 0 }
 
-    [TypeIdentifier("00020905-0000-0000-C000-000000000046", "Microsoft.Office.Interop.Word.WdListType")]
     public enum WdListType { wdListNoNumbering = 0, wdListListNumOnly = 1, wdListBullet = 2, wdListSimpleNumbering = 3, wdListOutlineNumbering = 4 }
 
-    [TypeIdentifier("00020905-0000-0000-C000-000000000046", "Microsoft.Office.Interop.Word.WdListApplyTo")]
     public enum WdListApplyTo { wdListApplyToSelection = 2 }
 
-    [TypeIdentifier("00020905-0000-0000-C000-000000000046", "Microsoft.Office.Interop.Word.WdWordDialog")]
     public enum WdWordDialog { wdDialogFileOpen = 80 }
 
-    [TypeIdentifier("00020905-0000-0000-C000-000000000046", "Microsoft.Office.Interop.Word.WdDefaultFilePath")]
     public enum WdDefaultFilePath { wdAutoRecoverPath = 5 }
 
-    [TypeIdentifier("00020905-0000-0000-C000-000000000046", "Microsoft.Office.Interop.Word.WdBuiltinStyle")]
     public enum WdBuiltinStyle { wdStyleNormal = -1 }
 
-    [TypeIdentifier("00020905-0000-0000-C000-000000000046", "Microsoft.Office.Interop.Word.WdBookmarkSortBy")]
     public enum WdBookmarkSortBy { wdSortByName = 0 }
 }
