@@ -5,10 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Stubs.Word;
-using Symenex.Helpers;
-using Symenex.Helpers.Events;
 using Symenex.IQ.Build;
-using Symenex.IQ.Build.SettingsAssistant;
 using Symenex.IQ.Extensions.APICommunication;
 using Symenex.IQ.Extensions.ApplicationEvents;
 using Xunit;
@@ -22,13 +19,6 @@ namespace Symenex.IQ.Extensions.Tests
     public class EditTests : IDisposable
     {
         private readonly string _stringFolder = Path.Combine(Path.GetTempPath(), "EditTests." + Guid.NewGuid().ToString("N"));
-
-        static EditTests()
-        {
-            // What the add-in's start (AddIn.OnStartupComplete) registers.
-            ServiceLocator.Register<IDomainEvents>(new DomainEvents());
-            ServiceLocator.Register<ISettingsAssistant>(new ReportsSettingsAssistant());
-        }
 
         public EditTests()
         {
@@ -83,11 +73,10 @@ namespace Symenex.IQ.Extensions.Tests
         [Fact]
         public void ChangedParagraph_IsReReadIntoTheModel_AndTheNextReportRunShowsIt()
         {
-            WordApplication word = new WordApplication();
-            Word.Document document = word.OpenText("The Supplier signs.\nThe Fees are [ ].");
-            ExtensionWord extension = new ExtensionWord(Path.Combine(_stringFolder, "Symenex.UserData.xml")) { Word = word, Document = document };
+            ExtensionWord extension = TestSupport.Open(new WordApplication(), "The Supplier signs.\nThe Fees are [ ].");
+            Word.Document document = (Word.Document)extension.Document;
+            TestSupport.Scan(extension, "IncompletedItems");
             DataResult dataResult = extension.GetData("IncompletedItems");
-            extension._documentIQ_IQGuiActionRequest(null, new IQGuiOperation(eActionDataRequest.reloadLastRun));
             Assert.Single(dataResult.Results);
 
             Word.Range range = document.Paragraphs[1].Range;
@@ -105,7 +94,7 @@ namespace Symenex.IQ.Extensions.Tests
         public void SyncOffThenOn_RaisesSynchStatusChangedTwice()
         {
             WordApplication word = new WordApplication();
-            ExtensionWord extension = new ExtensionWord(Path.Combine(_stringFolder, "Symenex.UserData.xml")) { Word = word, Document = word.OpenText("The Fees are [ ].") };
+            ExtensionWord extension = TestSupport.Open(word, "The Fees are [ ].");
             extension.GetData("IncompletedItems");
             extension.ApplicationEvents = new WordApplicationEvents(word, null, 1, (id, n) => new List<string>());
             Controller controller = new Controller(extension);

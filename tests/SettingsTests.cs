@@ -3,11 +3,10 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Stubs.Word;
-using Symenex.Helpers;
-using Symenex.Helpers.Events;
 using Symenex.IQ.Build;
 using Symenex.IQ.Build.SettingsAssistant;
 using Symenex.IQ.Extensions.APICommunication;
+using Symenex.IQ.Extensions.WordAddIn;
 using Xunit;
 
 namespace Symenex.IQ.Extensions.Tests
@@ -19,13 +18,6 @@ namespace Symenex.IQ.Extensions.Tests
     public class SettingsTests : IDisposable
     {
         private readonly string _stringFolder = Path.Combine(Path.GetTempPath(), "SettingsTests." + Guid.NewGuid().ToString("N"));
-
-        static SettingsTests()
-        {
-            // What the add-in's start (AddIn.OnStartupComplete) registers.
-            ServiceLocator.Register<IDomainEvents>(new DomainEvents());
-            ServiceLocator.Register<ISettingsAssistant>(new ReportsSettingsAssistant());
-        }
 
         public SettingsTests()
         {
@@ -48,6 +40,7 @@ namespace Symenex.IQ.Extensions.Tests
 
         private ExtensionWord OpenExtension(string stringText)
         {
+            AddIn.RegisterServices();
             WordApplication word = new WordApplication();
             return new ExtensionWord(UserSettingsFile) { Word = word, Document = word.OpenText(stringText) };
         }
