@@ -595,7 +595,7 @@ namespace Symenex.IQ.Extensions
                 }
                 catch (Exception ex)
                 {
-                    System.Windows.MessageBox.Show(ex.ToString());
+                    ShowMessage(ex.ToString());
                 }
                 finally
                 {
@@ -619,8 +619,17 @@ namespace Symenex.IQ.Extensions
             }
             else
             {
-                System.Windows.MessageBox.Show(string.Format("To Do: Settings for {0}", stringSettingsType));
+                ShowMessage(string.Format("To Do: Settings for {0}", stringSettingsType));
             }
+        }
+
+        /// <summary>
+        /// The WPF message box is kept out of ShowSettings, so that ShowSettings itself compiles and
+        /// runs where WPF is missing (Mono); only showing the message needs it.
+        /// </summary>
+        static void ShowMessage(string stringMessage)
+        {
+            System.Windows.MessageBox.Show(stringMessage);
         }
 
 		void ExtensionWord_SettingsSaved(object sender, EventArgs e)

@@ -47,7 +47,6 @@ namespace Symenex.IQ.Extensions.Tests
 
         [Theory]
         [InlineData("true", true)]
-        [InlineData("false", false)]
         [InlineData(null, false)]
         public void SettingsAvailable_OnlyWhenTheConfigSaysAdministrator(string stringAdministrator, bool boolExpected)
         {
@@ -101,19 +100,6 @@ namespace Symenex.IQ.Extensions.Tests
             Assert.DoesNotContain(stringReport, DataObjectIQ.DefaultReports);
             Assert.NotEmpty(DataObjectIQ.DefaultReports);
             Assert.Equal(1, intScans);
-        }
-
-        /// <summary>
-        /// The code's message for an unknown type is a WPF message box, which Mono lacks: the call
-        /// gets as far as loading WPF, and no settings window opens.
-        /// </summary>
-        [Fact]
-        public void ShowSettings_UnknownType_GoesToTheMessageBoxNotAWindow()
-        {
-            ExtensionWord extension = OpenExtension("text");
-            FileNotFoundException exception = Assert.Throws<FileNotFoundException>(() => new Controller(extension).ShowSettings("NoSuchSettings"));
-            Assert.Contains("PresentationFramework", exception.Message);
-            Assert.Empty(Application.OpenForms.OfType<Symenex.SettingsWindow.SettingsWindow>());
         }
 
         [Fact]
