@@ -560,7 +560,7 @@ namespace Symenex.IQ.Extensions
                 #endregion
                 #region LINKED_DOCUMENT_INFO
                 // Get the list of definitions of all linked terms. This list will be existing to the readingtips
-                if (this._dictionaryLinkedTerms != null && this._dictionaryLinkedTerms.Count > 0)
+                if (this._dictionaryLinkedTerms != null)
                 {
                     var listToken = new List<DescriptionIQ>();
                     var dictionaryLinkedDefinitionsByText = new Dictionary<string, List<GroupWordsIQ>>();

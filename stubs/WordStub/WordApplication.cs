@@ -29,6 +29,11 @@ namespace Stubs.Word
 
         public event ApplicationEvents2_WindowSelectionChangeEventHandler WindowSelectionChange;
 
+        /// <summary>
+        /// The built-in dialogs shown so far, in order.
+        /// </summary>
+        public List<WdWordDialog> DialogsShown { get; } = new List<WdWordDialog>();
+
         #region Opening documents
 
         /// <summary>
@@ -101,7 +106,7 @@ namespace Stubs.Word
         public Window ActiveWindow { get { return ActiveDocument.ActiveWindow; } }
         public Selection Selection { get; private set; }
         public Documents Documents { get { return new WordDocuments(_listDocuments.ToList<Document>()); } }
-        public Dialogs Dialogs { get { return new WordDialogs(); } }
+        public Dialogs Dialogs { get { return new WordDialogs(this); } }
         public string Version { get { return "16.0"; } }
         public bool ScreenUpdating { get; set; } = true;
         public string UserName { get { return Environment.UserName; } }
@@ -209,14 +214,24 @@ namespace Stubs.Word
     }
 
     /// <summary>
-    /// Word's built-in dialogs. There is no user here, so every dialog is cancelled (Show gives 0).
+    /// Word's built-in dialogs. There is no user here, so every dialog is cancelled (Show gives 0);
+    /// the application notes each one shown.
     /// </summary>
     internal class WordDialogs : Dialogs, Dialog
     {
-        public Dialog this[WdWordDialog Index] { get { return this; } }
+        private readonly WordApplication _word;
+        private WdWordDialog _dialog;
+
+        internal WordDialogs(WordApplication word)
+        {
+            _word = word;
+        }
+
+        public Dialog this[WdWordDialog Index] { get { _dialog = Index; return this; } }
 
         public int Show(ref object TimeOut)
         {
+            _word.DialogsShown.Add(_dialog);
             return 0;
         }
 
