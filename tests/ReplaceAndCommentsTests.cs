@@ -2,7 +2,6 @@ using System.Linq;
 using Stubs.Word;
 using Symenex.IQ.Build;
 using Symenex.IQ.Extensions.APICommunication;
-using Symenex.IQ.Extensions.Properties;
 using Xunit;
 using Word = Microsoft.Office.Interop.Word;
 
@@ -14,7 +13,7 @@ namespace Symenex.IQ.Extensions.Tests
     /// </summary>
     public class ReplaceAndCommentsTests
     {
-        private const string DOCUMENT = "The Buyer shall pay [ ] before the Closing Date.\nThe Seller signs on [TBD].";
+        private const string DOCUMENT = "The Buyer shall pay [ ] before the Closing Date.\nThe Seller signs on [insert date].";
 
         private class Controller : EagleEyeController
         {
@@ -39,7 +38,7 @@ namespace Symenex.IQ.Extensions.Tests
 
             Word.Document document = (Word.Document)extensionWord.Document;
             Assert.Equal("The Buyer shall pay [ ] before the Completion Date.\r", document.Paragraphs[1].Range.Text);
-            Assert.Equal("The Seller signs on [TBD].\r", document.Paragraphs[2].Range.Text);
+            Assert.Equal("The Seller signs on [insert date].\r", document.Paragraphs[2].Range.Text);
             Assert.Equal("Completion Date", ((WordSelection)word.Selection).Text);
         }
 
@@ -60,7 +59,8 @@ namespace Symenex.IQ.Extensions.Tests
             Assert.False(extensionWord.IsSymenexCommentsExist());
 
             extensionWord.CreateComments(new[] { "TermsUsedNotDefined", "IncompletedItems" });
-            Assert.Equal(new[] { "Buyer", "shall pay", "[ ]", "Closing Date", "Seller", "[TBD]" }, Scopes(document));
+            Assert.Equal(new[] { "Buyer", "shall pay", "[ ]", "Closing Date", "Seller", "[insert date]" }, Scopes(document));
+            Assert.EndsWith("Terms Used Not Defined (Symenex review: TermsUsedNotDefined)", document.Comments[1].Range.Text);
             Assert.True(extensionWord.IsSymenexCommentsExist());
 
             extensionWord.DeleteComments("IncompletedItems");
