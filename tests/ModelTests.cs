@@ -59,18 +59,17 @@ namespace Symenex.IQ.Extensions.Tests
         }
 
         [Fact]
-        public void Document_BecomesParagraphsWithTheSameTextsInOrder()
+        public void Document_BecomesParagraphsWithTheSameTextsInOrder_AndWordsParagraphsCarryTheirIds()
         {
-            DocumentIQ documentIQ = Build(Package(P("First paragraph.") + P("Second one, here.") + P("") + P("Last")));
+            ExtensionWord extensionWord = TestSupport.Open(new Stubs.Word.WordApplication(), "First paragraph.\nSecond one, here.\n\nLast");
 
-            List<ParagraphIQ> listParagraphs = documentIQ.StoriesParagraphs[StoryType.MainWordBody];
+            extensionWord.InitializeDocumentIQ(System.DateTime.Now);
+
+            List<ParagraphIQ> listParagraphs = extensionWord.DocumentIQ.StoriesParagraphs[StoryType.MainWordBody];
             Assert.Equal(new[] { "First paragraph.", "Second one, here.", "", "Last" }, listParagraphs.Select(p => p.Text));
-            Assert.Equal("Second one, here.\r", listParagraphs[1].TextAll);
-            Assert.Equal(listParagraphs.Select(p => p.Position.Id).Distinct().Count(), listParagraphs.Count);
-            Assert.All(listParagraphs, p => Assert.Same(p, documentIQ.DictionaryParagraphId[p.Position.Id]));
-            Assert.All(listParagraphs, p => int.Parse(p.Position.Id));
-            Assert.Empty(documentIQ.NumberingEngine.NumberingElements);
-            AssertChain(documentIQ);
+            Assert.Equal(listParagraphs.Count, listParagraphs.Select(p => p.Position.Id).Distinct().Count());
+            Assert.Equal(listParagraphs.Select(p => p.Position.Id), ((Microsoft.Office.Interop.Word.Document)extensionWord.Document).Paragraphs.Cast<Microsoft.Office.Interop.Word.Paragraph>().Select(p => p.ID));
+            AssertChain(extensionWord.DocumentIQ);
         }
 
         [Fact]
