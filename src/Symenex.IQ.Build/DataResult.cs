@@ -14,6 +14,7 @@ namespace Symenex.IQ.Build
     public class DataResult : IDisposable
     {
         private readonly Dispatcher _dispatcher;
+        private readonly ObservableCollection<GroupWordsIQ> _resultsWatch = new ObservableCollection<GroupWordsIQ>();
 
         public DataResult(string stringDataType, Dispatcher dispatcher)
         {
@@ -21,7 +22,6 @@ namespace Symenex.IQ.Build
             Header = stringDataType;
             _dispatcher = dispatcher;
             Results = new Dictionary<GroupWordsIQ, GroupWordsIQ>();
-            ResultsWatch = new ObservableCollection<GroupWordsIQ>();
             DataDelegates = new Dictionary<int, Dictionary<string, object[]>>();
             FirstLoad = true;
             Gui = true;
@@ -32,7 +32,7 @@ namespace Symenex.IQ.Build
         public bool FirstLoad { get; set; }
         public bool Gui { get; set; }
         public Dictionary<GroupWordsIQ, GroupWordsIQ> Results { get; private set; }
-        public object ResultsWatch { get; private set; }
+        public object ResultsWatch { get { return _resultsWatch; } }
         public Dictionary<int, Dictionary<string, object[]>> DataDelegates { get; private set; }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace Symenex.IQ.Build
         public void Reset()
         {
             Results.Clear();
-            RunOnDispatcher(() => ((ObservableCollection<GroupWordsIQ>)ResultsWatch).Clear());
+            RunOnDispatcher(() => _resultsWatch.Clear());
         }
 
         /// <summary>
@@ -104,13 +104,13 @@ namespace Symenex.IQ.Build
                 child.DataResult = this;
             }
             Results[group] = group;
-            RunOnDispatcher(() => ((ObservableCollection<GroupWordsIQ>)ResultsWatch).Add(group));
+            RunOnDispatcher(() => _resultsWatch.Add(group));
         }
 
         private void RemoveTopLevel(GroupWordsIQ group)
         {
             Results.Remove(group);
-            RunOnDispatcher(() => ((ObservableCollection<GroupWordsIQ>)ResultsWatch).Remove(group));
+            RunOnDispatcher(() => _resultsWatch.Remove(group));
         }
 
         private void RunOnDispatcher(Action action)

@@ -22,7 +22,7 @@ namespace Symenex.IQ.Build
                 {
                     return (group1.FirstWord == null ? 0 : 1) - (group2.FirstWord == null ? 0 : 1);
                 }
-                int intResult = group1.FirstWord.Position.SentencePosition.ParagraphPosition.StoryType.CompareTo(group2.FirstWord.Position.SentencePosition.ParagraphPosition.StoryType);
+                int intResult = group1.FirstWord.Position.StoryType.CompareTo(group2.FirstWord.Position.StoryType);
                 if (intResult == 0) intResult = group1.Position1.CompareTo(group2.Position1);
                 if (intResult == 0) intResult = group1.Position2.CompareTo(group2.Position2);
                 if (intResult == 0) intResult = group1.Position3.CompareTo(group2.Position3);

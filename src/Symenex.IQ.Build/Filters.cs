@@ -33,8 +33,6 @@ namespace Symenex.IQ.Build
         public const string PATTERN_CAPITALISED = "CAPITALISED";
         public const string PATTERN_INCOMPLETE = "INCOMPLETE";
 
-        private readonly object _document;
-        private readonly string _stringTmpPath;
         private readonly Dictionary<string, Regex> _dictionaryPatterns = new Dictionary<string, Regex>
         {
             { PATTERN_DEFINITION, new Regex("[\"\u201C]([A-Z][^\"\u201C\u201D\r]*?)[\"\u201D]") },
@@ -45,8 +43,6 @@ namespace Symenex.IQ.Build
 
         public Filters(object document, DocumentIQ documentIQ, string stringTmpPath)
         {
-            _document = document;
-            _stringTmpPath = stringTmpPath;
         }
 
         /// <summary>
@@ -115,15 +111,9 @@ namespace Symenex.IQ.Build
             {
                 GroupWordsIQ groupTerm = new GroupWordsIQ(pair.Value.Words, pair.Value.StartingCharIndexToSelect, pair.Value.EndingCharIndexToSelect, pair.Key, dispatcher);
                 groupTerm.AddChild(pair.Value);
-                bool boolAfterDefinition = false;
                 Regex regexUse = new Regex(@"(?<![\w'\u2019-])" + Regex.Escape(pair.Key) + @"(?![\w'\u2019-])");
                 foreach (ParagraphText paragraph in listParagraphs)
                 {
-                    boolAfterDefinition = boolAfterDefinition || paragraph.Words.Contains(pair.Value.FirstWord);
-                    if (!boolAfterDefinition)
-                    {
-                        continue;
-                    }
                     foreach (Match match in regexUse.Matches(paragraph.Text))
                     {
                         GroupWordsIQ groupUse = paragraph.CreateGroup(match.Index, match.Length, dispatcher);
@@ -259,6 +249,7 @@ namespace Symenex.IQ.Build
             public readonly List<int> Offsets = new List<int>();
             public readonly HashSet<int> SentenceStarts = new HashSet<int>();
             public readonly string Text;
+            private List<Match> _listQuoted;
 
             public ParagraphText(ParagraphIQ paragraph)
             {
@@ -283,7 +274,11 @@ namespace Symenex.IQ.Build
 
             public bool IsQuoted(int intIndex, Regex regexQuoted)
             {
-                return regexQuoted.Matches(Text).Cast<Match>().Any(m => m.Index < intIndex && intIndex < m.Index + m.Length);
+                if (_listQuoted == null)
+                {
+                    _listQuoted = regexQuoted.Matches(Text).Cast<Match>().ToList();
+                }
+                return _listQuoted.Any(m => m.Index < intIndex && intIndex < m.Index + m.Length);
             }
 
             /// <summary>
@@ -317,20 +312,16 @@ namespace Symenex.IQ.Build
     {
         public const string RUN_DATA_TERMS_DEFINED = "rd_terms_defined";
 
-        private readonly string _stringTmpPath;
         private string _stringCycleDocument;
-        private int _intCycle;
 
         public PreProcess(string stringTmpPath)
         {
-            _stringTmpPath = stringTmpPath;
         }
 
         public bool EnforceDoNotReload { get; set; }
 
         public void ResetCycle()
         {
-            _intCycle = 0;
             _stringCycleDocument = null;
         }
 
@@ -342,7 +333,6 @@ namespace Symenex.IQ.Build
                 ResetCycle();
                 _stringCycleDocument = stringDocument;
             }
-            _intCycle++;
             Dictionary<string, Regex> dictionaryPatterns = (Dictionary<string, Regex>)filteringObjects;
             Dictionary<string, GroupWordsIQ> dictionaryDefinitions = new Dictionary<string, GroupWordsIQ>();
             foreach (Filters.ParagraphText paragraph in Filters.GetParagraphTexts(documentIQ, dataObjectIQ))

@@ -85,14 +85,14 @@ namespace Symenex.IQ.Build
         public WordIQ FirstWord { get { return _listWords.Count > 0 ? _listWords[0] : null; } }
         public WordIQ LastWord { get { return _listWords.Count > 0 ? _listWords[_listWords.Count - 1] : null; } }
 
-        public int Position1 { get { return FirstWord != null ? FirstWord.Position.SentencePosition.ParagraphPosition.ParagraphIndex : -1; } }
-        public int Position2 { get { return FirstWord != null ? FirstWord.Position.SentencePosition.SentenceIndex : -1; } }
+        public int Position1 { get { return FirstWord != null ? FirstWord.Position.ParagraphIndex : -1; } }
+        public int Position2 { get { return FirstWord != null ? FirstWord.Position.SentenceIndex : -1; } }
         public int Position3 { get { return FirstWord != null ? FirstWord.Position.WordIndex : -1; } }
-        public int Position1_Last { get { return LastWord != null ? LastWord.Position.SentencePosition.ParagraphPosition.ParagraphIndex : -1; } }
-        public int Position2_Last { get { return LastWord != null ? LastWord.Position.SentencePosition.SentenceIndex : -1; } }
+        public int Position1_Last { get { return LastWord != null ? LastWord.Position.ParagraphIndex : -1; } }
+        public int Position2_Last { get { return LastWord != null ? LastWord.Position.SentenceIndex : -1; } }
         public int Position3_Last { get { return LastWord != null ? LastWord.Position.WordIndex : -1; } }
-        public string Position_Id { get { return FirstWord != null ? FirstWord.Position.SentencePosition.ParagraphPosition.Id : null; } }
-        public string Position_Last_Id { get { return LastWord != null ? LastWord.Position.SentencePosition.ParagraphPosition.Id : null; } }
+        public string Position_Id { get { return FirstWord != null ? FirstWord.Position.Id : null; } }
+        public string Position_Last_Id { get { return LastWord != null ? LastWord.Position.Id : null; } }
 
         /// <summary>
         /// The paragraph position of the first word; a group without words has paragraph index -1.
