@@ -154,6 +154,9 @@ namespace Symenex.IQ.Extensions.Tests
 
             Assert.Equal("Seller", ((WordSelection)word.Selection).Text);
             Assert.Same(extensionWord.Document, controller.Document);
+            // The controller's lookups cache a result of type "": a run leaves it out of first load.
+            TestSupport.Scan(extensionWord);
+            Assert.False(extensionWord.GetData("").FirstLoad);
         }
     }
 }

@@ -95,6 +95,8 @@ namespace Symenex.IQ.Build
                         listGroups = GetIncompletedItems(listParagraphs, dispatcher);
                         break;
                     default:
+                        // A type with no analyzer (the controller's "", "All", "Clear") has no run to wait for.
+                        pair.Value.DataResultData.FirstLoad = false;
                         continue;
                 }
                 pair.Value.DataResultData.SetResults(listGroups);
