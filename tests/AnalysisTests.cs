@@ -52,6 +52,20 @@ namespace Symenex.IQ.Extensions.Tests
         }
 
         [Fact]
+        public void RerunsAfterResetDataObjectIQ_GiveTheResultsAgain()
+        {
+            ExtensionWord extensionWord = TestSupport.Open(new WordApplication(), DOCUMENT);
+            TestSupport.Scan(extensionWord, "IncompletedItems");
+
+            foreach (eActionDataRequest request in new[] { eActionDataRequest.rerunAllAnalyzers, eActionDataRequest.reloadLastRun })
+            {
+                extensionWord.ResetDataObjectIQ();
+                extensionWord._documentIQ_IQGuiActionRequest(extensionWord, new IQGuiOperation(request));
+                Assert.Equal(new[] { "[ ]" }, Report(extensionWord, "IncompletedItems").Keys);
+            }
+        }
+
+        [Fact]
         public void Select_LeavesTheSelectionOnTheResultsText()
         {
             WordApplication word = new WordApplication();

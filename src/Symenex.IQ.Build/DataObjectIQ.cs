@@ -251,6 +251,8 @@ namespace Symenex.IQ.Build
             lock (_dictionaryRunData)
             {
                 _dictionaryRunData.Clear();
+                // The changed-paragraph set is read by ProcessData, which does not create it.
+                _dictionaryRunData["rd_hashtable_paragraphs_changed"] = new Hashtable();
             }
             _dictionaryRunDescriptions.Clear();
             RefreshViewDueToIgnoreOrReview = false;
