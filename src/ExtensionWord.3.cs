@@ -942,8 +942,11 @@ namespace Symenex.IQ.Extensions
             {
                 System.Windows.Forms.MessageBox.Show(e.Message);
             }
-            ProgressBarFinish();
-            _isCommentsAddCompleted = true;
+            finally
+            {
+                ProgressBarFinish();
+                _isCommentsAddCompleted = true;
+            }
 
         }
         #endregion
