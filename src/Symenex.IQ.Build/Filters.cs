@@ -95,7 +95,7 @@ namespace Symenex.IQ.Build
                         listGroups = GetIncompletedItems(listParagraphs, dispatcher);
                         break;
                     default:
-                        // A type with no analyzer (the controller's "", "All", "Clear") has no run to wait for.
+                        // A type with no analyzer ("" from the controller's lookups, "All", "Clear") has no run to wait for.
                         pair.Value.DataResultData.FirstLoad = false;
                         continue;
                 }
