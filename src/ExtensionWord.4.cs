@@ -101,7 +101,10 @@ namespace Symenex.IQ.Extensions
                 // and its children are not examined.
                 if (boolMarkOnlyFirstLevelWithNavigation && pair.Value.PositionStart.ParagraphIndex >= 0)
                 {
-                    dictionaryFinal.Add(pair.Value, pair.Value);
+                    if (!dictionaryFinal.ContainsKey(pair.Value))
+                    {
+                        dictionaryFinal.Add(pair.Value, pair.Value);
+                    }
                     continue;
                 }
 
