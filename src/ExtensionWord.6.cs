@@ -59,11 +59,11 @@ namespace Symenex.IQ.Extensions
                         // Events for a window whose active document is not this one are ignored. A
                         // COM failure while reading the names is treated the same way.
                         if (_document.FullName != rangeSelected.Application.ActiveDocument.FullName)
-                            return;
+                            continue;
                     }
                     catch 
                     {
-                        return;
+                        continue;
                     }
                     Microsoft.Office.Interop.Word.WdStoryType currentNewStoryType = WdStoryType.wdMainTextStory;
                     try
@@ -72,7 +72,7 @@ namespace Symenex.IQ.Extensions
                     }
                     catch
                     {
-                        return;
+                        continue;
                     }
                     // Only the main, footnote and endnote stories are tracked. Moving to any other
                     // story, or switching between stories, only records the new story and clears
@@ -85,7 +85,7 @@ namespace Symenex.IQ.Extensions
                     {
                         _appEvents.PreviouslySelectedStoryType = currentNewStoryType;
                         _appEvents.ResetPreviouslySelectedParagraphs();
-                        return;
+                        continue;
                     }
 
                     // **************************************************************************************
@@ -383,10 +383,12 @@ namespace Symenex.IQ.Extensions
                             }
                         }
                         // Past this threshold the incremental sync is switched off rather than
-                        // matching a huge block.
+                        // matching a huge block. The queued events are dropped, as turning sync
+                        // on again reruns everything.
                         if (DetectIfLooksLikeToManyChangesToProcess(paragraphListPrevious))
                         {
                             IsSynchActive = false;
+                            _changeSelectionQue.Clear();
                             return;
                         }
                         if (previouslySelectedParagraphs == null && paragraphListPrevious!=null)
@@ -632,7 +634,7 @@ namespace Symenex.IQ.Extensions
                 finally // THIS IS TO MAKE SURE I ALWAYS CLOSE THE CTRL + Z + V            
                 {
                     // The undo and paste flags and the auto-recover switch are restored on every
-                    // path, including the early returns inside the try. This keeps a single event
+                    // path, including the early exits inside the try. This keeps a single event
                     // from leaving them set for the next one.
                     CtrlZ = false;
                     CtrlV = false;
