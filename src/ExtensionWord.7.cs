@@ -289,6 +289,7 @@ namespace Symenex.IQ.Extensions
                                             }
 
                                             paragraphsToProcess.RemoveAt(i);
+                                            lstIDsParagraphsToProcess.RemoveAt(i);
                                             rowCopy.Delete();
 
 
