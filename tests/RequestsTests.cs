@@ -73,6 +73,8 @@ namespace Symenex.IQ.Extensions.Tests
             {
                 return XElement.Parse(ignoredItemXml).Elements().Select(x => GetIgnoredItem(x.ToString()));
             }
+
+            public DateTime ReadDate(string date) { return GetDateTime(date); }
         }
 
         private class DocCreator : IIgnoredItemXmlDocCreator
@@ -123,6 +125,8 @@ namespace Symenex.IQ.Extensions.Tests
             listIgnored.Delete(listItems[0]);
             listLoaded.LoadIgnoredItems();
             Assert.Equal(new[] { listItems[1].Id }, listLoaded.IgnoredItems.Select(i => i.Id));
+            // A date stored in the old "MM/dd/yyyy hh:mm:ss tt" form keeps its day.
+            Assert.Equal(new DateTime(2020, 12, 25), new Factory().ReadDate("12/25/2020 01:30:00 PM"));
         }
 
         [Fact]

@@ -40,13 +40,13 @@ namespace Symenex.IQ.Extensions.IgnoredItem
             //Old format: "M/d/yyyy h:mm:ss tt"
             try
             {
-                // Dates containing "M" are read by fixed offsets: month at 1-2, day at 4-5, year
-                // at 7-10, with the time dropped. Any parse error here yields DateTime.Now.
+                // Dates containing "M" are read by fixed offsets: month at 0-1, day at 3-4, year
+                // at 6-9, with the time dropped. Any parse error here yields DateTime.Now.
                 if (date.Contains("M"))
                 {
-                    var month = Convert.ToInt32(date.Substring(1, 2));
-                    var day = Convert.ToInt32(date.Substring(4, 2));
-                    var year = Convert.ToInt32(date.Substring(7, 4));
+                    var month = Convert.ToInt32(date.Substring(0, 2));
+                    var day = Convert.ToInt32(date.Substring(3, 2));
+                    var year = Convert.ToInt32(date.Substring(6, 4));
 
                     dateTime = new DateTime(year, month, day);
                     return dateTime;
