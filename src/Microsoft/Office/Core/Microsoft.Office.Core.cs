@@ -6,9 +6,11 @@ namespace Microsoft.Office.Core
     
     /// <summary>
     /// ComImport with the GUID makes this interface stand for the Office interface with the same
-    /// GUID. Only the members declared here can be called.
+    /// GUID. Only the members declared here can be called. Calls go through IDispatch by DispId,
+    /// so the members left out (the base's Application and Creator, Parent, SelectByID) need no slot.
     /// </summary>
     [System.Runtime.InteropServices.ComImportAttribute()]
+    [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
     [System.Runtime.InteropServices.GuidAttribute("000CDB09-0000-0000-C000-000000000046")]
     public interface _CustomXMLParts : Microsoft.Office.Core._IMsoDispObj, IEnumerable {
         
@@ -66,9 +68,10 @@ namespace Microsoft.Office.Core
 
     /// <summary>
     /// One custom XML part stored in the document package. Declared with the GUID and DispIds of
-    /// Office's _CustomXMLPart interface.
+    /// Office's _CustomXMLPart interface, and called through IDispatch like _CustomXMLParts.
     /// </summary>
     [System.Runtime.InteropServices.ComImportAttribute()]
+    [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
     [System.Runtime.InteropServices.GuidAttribute("000CDB05-0000-0000-C000-000000000046")]
     public interface CustomXMLPart : Microsoft.Office.Core._IMsoDispObj {
 
