@@ -25,9 +25,8 @@ namespace Symenex.IQ.Extensions
         {
             if (!_paragraphIndexes.ContainsKey(storyType))
             {
-                // The first call for a story always starts at paragraph 1, whatever index was
-                // asked for.
-                _paragraphIndexes.Add(storyType, 1);
+                // The first call for a story fetches the asked paragraph by index.
+                _paragraphIndexes.Add(storyType, intIndex);
                 _paragraphs.Add(storyType, _document.StoryRanges[storyType].Paragraphs[_paragraphIndexes[storyType]]);
             }
             else
@@ -54,6 +53,10 @@ namespace Symenex.IQ.Extensions
                     object lngJump = intIndex - _paragraphIndexes[storyType];
                     Paragraph paragraph
                         = (Paragraph)_paragraphs[storyType].Next(ref lngJump);
+
+                    // Past the story's last paragraph there is none; the cached one stays.
+                    if (paragraph == null)
+                        return null;
 
                     if (Marshal.IsComObject(_paragraphs[storyType])) Marshal.ReleaseComObject(_paragraphs[storyType]);
                     _paragraphs[storyType] = paragraph;
