@@ -60,24 +60,23 @@ namespace Symenex.IQ.Extensions
                     // w:noBreakHyphen, then w:t "b". Empty pieces yield no w:t, so "‑x" gives a
                     // hyphen element followed by w:t "x".
                     var sep = t.Value.Split(new[] { NonBreakingHyphen }, StringSplitOptions.None).ToArray();
-                    var p = t.Parent;
-                    t.Remove();
                     for (int i = 0; i < sep.Length; i++)
                     {
                         if (sep[i] != string.Empty)
                         {
                             var newT = new XElement(Wt, sep[i]);
                             SetXmlSpacePreserve(newT);
-                            // Pieces are appended at the end of the parent, after any siblings
-                            // that followed the original w:t.
-                            p.Add(newT);
+                            // Pieces take the original w:t's place, ahead of any siblings that
+                            // followed it.
+                            t.AddBeforeSelf(newT);
                         }
 
                         if (i != sep.Length - 1)
                         {
-                            p.Add(new XElement(W + "noBreakHyphen"));
+                            t.AddBeforeSelf(new XElement(W + "noBreakHyphen"));
                         }
                     }
+                    t.Remove();
                 }
             }
         }

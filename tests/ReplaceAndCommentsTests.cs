@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Xml.Linq;
 using Stubs.Word;
 using Symenex.IQ.Build;
 using Symenex.IQ.Extensions.APICommunication;
@@ -40,6 +41,16 @@ namespace Symenex.IQ.Extensions.Tests
             Assert.Equal("The Buyer shall pay [ ] before the Completion Date.\r", document.Paragraphs[1].Range.Text);
             Assert.Equal("The Seller signs on [insert date].\r", document.Paragraphs[2].Range.Text);
             Assert.Equal("Completion Date", ((WordSelection)word.Selection).Text);
+        }
+
+        [Fact]
+        public void ReplaceNonBreakingHyphen_KeepsThePiecesInTheRunsOrder()
+        {
+            WordMlRunsReplacer runs = new WordMlRunsReplacer("<w:r><w:t>A\u2011B</w:t><w:tab/><w:t>C</w:t></w:r>");
+
+            runs.ReplaceNonBreakingHyphen();
+
+            Assert.Equal(new[] { "t:A", "noBreakHyphen:", "t:B", "tab:", "t:C" }, XElement.Parse(runs.GetResult().Replace("<w:r>", "<w:r xmlns:w=\"urn:w\">")).Elements().Select(e => e.Name.LocalName + ":" + e.Value));
         }
 
         private static string[] Scopes(Word.Document document)
