@@ -368,9 +368,8 @@ namespace Symenex.IQ.Extensions
                                     }
                                     try
                                     {
-                                        // Fields are indexed from 1. fieldPosition is never
-                                        // advanced here, so each outer field reads the result of
-                                        // Fields[1].
+                                        // Fields are indexed from 1, nested ones included, so
+                                        // fieldPosition counts every field start.
                                         fieldText = range.Fields[fieldPosition].Result.Text;
                                         if (string.IsNullOrEmpty(fieldText))
                                         {
@@ -392,6 +391,7 @@ namespace Symenex.IQ.Extensions
                                     weAreInField = true;
                                 }
                                 ++fields;
+                                ++fieldPosition;
                             }
                             else if (stringTextIncludingFields[c] == DocumentIQ.FIELD_CODE_END)
                             {
