@@ -646,18 +646,27 @@ namespace Symenex.IQ.Extensions
         {
             set
             {
-                // Runs only on the first true value. If the subscription fails, the flag and the
-                // client are reset, so a later true value tries again. The TOC is updated even
+                // Runs only on the first true value. Get and Set share one client. If the
+                // subscription fails, the flag is reset, and the client is closed and dropped
+                // unless Set holds it, so a later true value tries again. The TOC is updated even
                 // when the subscription fails.
                 if (value == true && !_boolConnectedGet)
                 {
                     _boolConnectedGet = true;
-                    _coordinatorClient = new CoordinatorClient();
-                    _coordinatorClient.CoordinatorCommunicate += new CoordinatorClientDelegates.CoordinatorCommunicationEvent(_coordinatorClient_CoordinatorCommunicate);
+                    if (_coordinatorClient == null)
+                    {
+                        _coordinatorClient = new CoordinatorClient();
+                        _coordinatorClient.CoordinatorCommunicate += new CoordinatorClientDelegates.CoordinatorCommunicationEvent(_coordinatorClient_CoordinatorCommunicate);
+                    }
                     if (!_coordinatorClient.Subscribe(CoordinatorService.Application.AddInWord, CoordinatorService.Operation.Get))
                     {
                         _boolConnectedGet = false;
-                        _coordinatorClient = null;
+                        if (!_boolConnectedSet)
+                        {
+                            _coordinatorClient.CoordinatorCommunicate -= new CoordinatorClientDelegates.CoordinatorCommunicationEvent(_coordinatorClient_CoordinatorCommunicate);
+                            _coordinatorClient.CloseCommunication();
+                            _coordinatorClient = null;
+                        }
                     }
                     Reports.UpdateTOC(_document);
                 }
@@ -671,12 +680,20 @@ namespace Symenex.IQ.Extensions
                 if (value == true && !_boolConnectedSet)
                 {
                     _boolConnectedSet = true;
-                    _coordinatorClient = new CoordinatorClient();
-                    _coordinatorClient.CoordinatorCommunicate += new CoordinatorClientDelegates.CoordinatorCommunicationEvent(_coordinatorClient_CoordinatorCommunicate);
+                    if (_coordinatorClient == null)
+                    {
+                        _coordinatorClient = new CoordinatorClient();
+                        _coordinatorClient.CoordinatorCommunicate += new CoordinatorClientDelegates.CoordinatorCommunicationEvent(_coordinatorClient_CoordinatorCommunicate);
+                    }
                     if (!_coordinatorClient.Subscribe(CoordinatorService.Application.AddInWord, CoordinatorService.Operation.Set))
                     {
                         _boolConnectedSet = false;
-                        _coordinatorClient = null;
+                        if (!_boolConnectedGet)
+                        {
+                            _coordinatorClient.CoordinatorCommunicate -= new CoordinatorClientDelegates.CoordinatorCommunicationEvent(_coordinatorClient_CoordinatorCommunicate);
+                            _coordinatorClient.CloseCommunication();
+                            _coordinatorClient = null;
+                        }
                     }
                 }
             }

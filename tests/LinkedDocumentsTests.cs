@@ -124,6 +124,20 @@ namespace Symenex.IQ.Extensions.Tests
         }
 
         [Fact]
+        public void ConnectSet_AfterConnectGet_KeepsTheOneClient_SoTheDocumentIsListedOnce()
+        {
+            ExtensionWord extensionWordA = Open(DOCUMENT_A);
+            ExtensionWord extensionWordB = Open(DOCUMENT_B, false);
+            FieldInfo fieldClient = typeof(ExtensionWord).GetField("_coordinatorClient", BindingFlags.NonPublic | BindingFlags.Instance);
+            object coordinatorClient = fieldClient.GetValue(extensionWordB);
+
+            extensionWordB.ConnectSet = true;
+
+            Assert.Same(coordinatorClient, fieldClient.GetValue(extensionWordB));
+            Assert.Equal(2, extensionWordA.GetOpenDocumentsForLinking().Count);
+        }
+
+        [Fact]
         public void ConnectGet_WithoutHub_LeavesTheDocumentUnconnected()
         {
             _coordinatorHub.Stop();
