@@ -98,15 +98,17 @@ namespace Symenex.IQ.Extensions
                     {
                         // NOTE: This case should not normally happen. However it does after massive updates, like inserting or updating a table of contents.
                         // For more information on Table of Contents see Case 8047.
+                        // The group is dropped and the current paragraph starts a new one.
                         if (listParagraphsToCompare[listParagraphsToCompare.Count - 1].Position == null)
                         {
                             listParagraphsToCompare.Clear();
-                            continue;
+                            if (listTouchedParagraphsToOrder[i].Position != null)
+                                listParagraphsToCompare.Add(listTouchedParagraphsToOrder[i]);
                         }
 
                         // Index n followed by n+1 extends the group, so one Word range covers
                         // several paragraphs and is read only once.
-                        if (listParagraphsToCompare[listParagraphsToCompare.Count - 1].Position.ParagraphIndex + 1 ==
+                        else if (listParagraphsToCompare[listParagraphsToCompare.Count - 1].Position.ParagraphIndex + 1 ==
                             listTouchedParagraphsToOrder[i].Position.ParagraphIndex)
                         {
                             listParagraphsToCompare.Add(listTouchedParagraphsToOrder[i]);
