@@ -851,8 +851,9 @@ namespace Symenex.IQ.Extensions
                     // effect.
                     if (_dictionaryResultCache.ContainsKey(data))
                     {
-                        _dictionaryResultCache[data].DataResultData.Reset();
+                        DataResultDated dataResultDated = _dictionaryResultCache[data];
                         _dictionaryResultCache.Remove(data);
+                        dataResultDated.DataResultData.Reset();
                     }
                 }
                 catch (Exception)
@@ -922,7 +923,7 @@ namespace Symenex.IQ.Extensions
                             DeleteComments(dataResult.Key);
                             bool boolTitleTerms = false;
                             // Only the TermsDefined type is written with the title-terms option.
-                            if (string.Compare(stringDataType, "TermsDefined", StringComparison.OrdinalIgnoreCase) == 0)
+                            if (string.Compare(dataResult.Key, "TermsDefined", StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 boolTitleTerms = true;
                             }
