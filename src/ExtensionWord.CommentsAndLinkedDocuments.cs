@@ -281,8 +281,8 @@ namespace Symenex.IQ.Extensions
             switch (coordinatorData.Data[0])
             {
                 case "DocumentName":
-                    _stringintWordInstanceHash = GetCurrentWordInstanceId();
-                    _getDocumentNameResult = CreateDocumentKey(_stringintWordInstanceHash, GetCurrentDocumentNameAdjusted());
+                    _stringWordInstanceId = GetCurrentWordInstanceId();
+                    _getDocumentNameResult = CreateDocumentKey(_stringWordInstanceId, GetCurrentDocumentNameAdjusted());
                     coordinatorData.Data.Add(_getDocumentNameResult);
                     break;
                 case "GetTerms":

@@ -416,9 +416,9 @@ namespace Symenex.IQ.Extensions
                     }
                     // The notification goes out only after the state has changed and its side
                     // effects have run.
-                    if (ae != null)
+                    if (_propertyChanged != null)
                     {
-                        ae(this, new PropertyChangedEventArgs("IsSynchActive"));
+                        _propertyChanged(this, new PropertyChangedEventArgs("IsSynchActive"));
                     }
                 }
             }

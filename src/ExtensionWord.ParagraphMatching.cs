@@ -24,11 +24,11 @@ namespace Symenex.IQ.Extensions
 {
     public partial class ExtensionWord : IDisposable, INotifyPropertyChanged, ICloseable, IWordRangeHelper
     {
-        private EventHandler ad;
+        private EventHandler _scanCompleted;
         public event EventHandler ScanCompleted
         {
-            add { ad += value; }
-            remove { ad -= value; }
+            add { _scanCompleted += value; }
+            remove { _scanCompleted -= value; }
         }
         public Dictionary<string, Dictionary<string, Object[]>> ActionDelegates
         {
@@ -613,8 +613,8 @@ namespace Symenex.IQ.Extensions
             List<ParagraphIQ> paragraphList;
             if (documentIQ.StoriesParagraphs.TryGetValue(StoryType.MainWordBody, out paragraphList))
             {
-                _tableBasedtocParagraphFinder.Paragraphs = paragraphList;
-                var paragraphs = _tableBasedtocParagraphFinder.FindParagraphs();
+                _tableBasedTocParagraphFinder.Paragraphs = paragraphList;
+                var paragraphs = _tableBasedTocParagraphFinder.FindParagraphs();
                 foreach (var paragraphIQ in paragraphs)
                 {
                     // Add throws if a hash was already marked by the earlier checks, so the
@@ -737,7 +737,7 @@ namespace Symenex.IQ.Extensions
         {
             // Copying the delegate first keeps a handler removed on another thread from causing a
             // null call.
-            EventHandler handler = ad;
+            EventHandler handler = _scanCompleted;
             if (handler != null)
             {
                 handler(this, EventArgs.Empty);

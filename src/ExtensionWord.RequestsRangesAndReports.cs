@@ -299,16 +299,13 @@ namespace Symenex.IQ.Extensions
         /// Currently, the necessity to support other story types is minimal.
         /// </remarks>
         public Microsoft.Office.Interop.Word.Range GetRange(PositionStory storyPosition, GroupWordsIQ groupWordIQ) {
-            Range rangeWord = null;
             //we have a range that matches this position
 
             PositionWord positionWordStart = new PositionWord(new PositionSentence(new PositionParagraph(storyPosition, groupWordIQ.Position1), groupWordIQ.Position2), groupWordIQ.Position3);
             positionWordStart.Id = groupWordIQ.Position_Id; //this needs to be set to pull the absolute start and end
             PositionWord positionWordEnd = new PositionWord(new PositionSentence(new PositionParagraph(storyPosition, groupWordIQ.Position1_Last), groupWordIQ.Position2_Last), groupWordIQ.Position3_Last);
             positionWordEnd.Id = groupWordIQ.Position_Last_Id;
-            rangeWord = this.GetRange(positionWordStart, positionWordEnd, groupWordIQ.Text);
-
-            return rangeWord;
+            return this.GetRange(positionWordStart, positionWordEnd, groupWordIQ.Text);
         }
 
 
@@ -325,8 +322,7 @@ namespace Symenex.IQ.Extensions
                 // Word events are ignored while the add-in moves the selection itself, so its own
                 // selection is not treated as a user action.
                 _appEvents.IsIgnoreEvents = true;
-                Range rangeWord;
-                rangeWord = GetRange(positionFrom, positionTo, text, false, lengthToSelectFromLastWord);
+                Range rangeWord = GetRange(positionFrom, positionTo, text, false, lengthToSelectFromLastWord);
                 if (rangeWord != null)
                 {
                     // The range is shrunk inward: the start moves forward by the leading offset
@@ -376,9 +372,9 @@ namespace Symenex.IQ.Extensions
                 int startingCharIndex = groupToSelect.StartingCharIndexToSelect;
                 // If the group starts with character code 11, the selection begins one character
                 // later so that code is left out.
-                if (startingCharIndex == 0 && groupToSelect.FirstWord.CharactersList[0].Character == 11) //carraige return
+                if (startingCharIndex == 0 && groupToSelect.FirstWord.CharactersList[0].Character == 11) //manual line break
                 {
-                    startingCharIndex = 1;  //select after the CR
+                    startingCharIndex = 1;  //select after the line break
                 }
                 Select(positionWordStart, positionWordEnd, startingCharIndex, endingCharIndex, groupToSelect.Text, groupToSelect.LastWord.Length, groupToSelect.TextFromWords);
             }
@@ -515,7 +511,7 @@ namespace Symenex.IQ.Extensions
 
                 int tempExpectedIndexOfStart = intStart;
                 // The start correction counts hidden text that sits exactly at the word's start.
-                // The end correction on line 472 does not, so a deletion right after the word is
+                // The end correction below does not, so a deletion right after the word is
                 // not pulled into it.
                 int tempActualStart = RangeApplyFieldCorrection(tempExpectedIndexOfStart, sortedListRangeCorrectionMap, true);
                 // The corrections work on offsets within the paragraph. The paragraph's story
@@ -685,8 +681,8 @@ namespace Symenex.IQ.Extensions
                 for (int i = 0; i < _documentIQ.DictionaryParagraphId[positionWord.Id].TrackChangesDeletedCorrections.Count; i++)
                 {
                     int intRangeStart = _documentIQ.DictionaryParagraphId[positionWord.Id].TrackChangesDeletedCorrections[i][0];
-                    int value_i1 = _documentIQ.DictionaryParagraphId[positionWord.Id].TrackChangesDeletedCorrections[i][1];
-                    listRangeDeletedCorrection.Add(new[] { intRangeStart, value_i1 });
+                    int intCorrectionLength = _documentIQ.DictionaryParagraphId[positionWord.Id].TrackChangesDeletedCorrections[i][1];
+                    listRangeDeletedCorrection.Add(new[] { intRangeStart, intCorrectionLength });
                 }
             }
 
@@ -834,7 +830,7 @@ namespace Symenex.IQ.Extensions
             {
                 // Invoke blocks until ProcessData has finished on the dispatcher thread, so the
                 // cache holds the new results when it is returned.
-                _dispatcher.Invoke(new IQ.Build.Function_Void_1P_Bool(ProcessData), /* doReload */ true);
+                _dispatcher.Invoke(new IQ.Build.Function_Void_1P_Bool(ProcessData), /* boolForceAllParagraphs */ true);
             }
             return _dictionaryResultCache;
         }

@@ -38,12 +38,12 @@ namespace Symenex.IQ.Extensions
             // changed during the earlier ones.
             this.RunPreProcessors(true);
             this._boolFirstTime = false;
-            System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();
+            System.Collections.Generic.List<string> paragraphsChangedPreviously = new System.Collections.Generic.List<string>();
             this.AddToParagraphsChangedParagraphsBLRequested(hashtableParagraphsChanged);
             // Repeat preprocessing while edits or load requests keep arriving; the list carries
             // ids already handled, so the same paragraph does not keep the loop going forever.
-            bool currentProcessingFinished = ExtensionWord.CheckIfParagraphsChangedExists(hashtableParagraphsChanged, list);
-            while (currentProcessingFinished)
+            bool boolParagraphsChanged = ExtensionWord.CheckIfParagraphsChangedExists(hashtableParagraphsChanged, paragraphsChangedPreviously);
+            while (boolParagraphsChanged)
             {
                 // The document can be closed or the scan cancelled while the loop is running;
                 // return before touching it again.
@@ -53,7 +53,7 @@ namespace Symenex.IQ.Extensions
                 }
                 this.RunPreProcessors(false);
                 this.AddToParagraphsChangedParagraphsBLRequested(hashtableParagraphsChanged);
-                currentProcessingFinished = ExtensionWord.CheckIfParagraphsChangedExists(hashtableParagraphsChanged, list);
+                boolParagraphsChanged = ExtensionWord.CheckIfParagraphsChangedExists(hashtableParagraphsChanged, paragraphsChangedPreviously);
             }
             // After the first scan the filters always run over every paragraph, not only the
             // changed ones.
@@ -93,13 +93,13 @@ namespace Symenex.IQ.Extensions
                 Hashtable hashtableParagraphsChanged = (Hashtable)this._dataObjectIQ.GetRunData("rd_hashtable_paragraphs_changed");
                 List<string> paragraphsChangedPreviously = new List<string>();
 
-                bool currentProcessingFinished = CheckIfParagraphsChangedExists(hashtableParagraphsChanged, paragraphsChangedPreviously);
-                if (!currentProcessingFinished && boolForceAllParagraphs)
+                bool boolParagraphsChanged = CheckIfParagraphsChangedExists(hashtableParagraphsChanged, paragraphsChangedPreviously);
+                if (!boolParagraphsChanged && boolForceAllParagraphs)
                 {
-                    currentProcessingFinished = true;
+                    boolParagraphsChanged = true;
                 }
 
-                while (currentProcessingFinished)
+                while (boolParagraphsChanged)
                 {
                     if (ProcessHelpers.Abort)
                     {
@@ -110,7 +110,7 @@ namespace Symenex.IQ.Extensions
 
                     this.RunPreProcessors(boolForceAllParagraphs);
                     this.AddToParagraphsChangedParagraphsBLRequested(hashtableParagraphsChanged);
-                    currentProcessingFinished = CheckIfParagraphsChangedExists(hashtableParagraphsChanged, paragraphsChangedPreviously);
+                    boolParagraphsChanged = CheckIfParagraphsChangedExists(hashtableParagraphsChanged, paragraphsChangedPreviously);
                 }
 
                 if (boolForceAllParagraphs)
@@ -167,7 +167,7 @@ namespace Symenex.IQ.Extensions
         private static bool CheckIfParagraphsChangedExists(Hashtable hashtableParagraphsChanged,
             List<string> paragraphsChangedPreviously)
         {
-            bool currentProcessingFinished = false;
+            bool boolParagraphsChanged = false;
             // Other threads add to this table, so pruning and recording happen under its SyncRoot;
             // the ids are first collected into a separate dictionary because a Hashtable cannot be
             // changed while it is being enumerated.
@@ -197,7 +197,7 @@ namespace Symenex.IQ.Extensions
                 // result is true and two more ids are recorded.
                 if (hashtableParagraphsChanged.Count > 0)
                 {
-                    currentProcessingFinished = true;
+                    boolParagraphsChanged = true;
                 }
 
                 enumerator = hashtableParagraphsChanged.GetEnumerator();
@@ -210,7 +210,7 @@ namespace Symenex.IQ.Extensions
                     }
                 }
             }
-            return currentProcessingFinished;
+            return boolParagraphsChanged;
         }
 
         private static bool CheckIfAnyFirstLoad(Dictionary<string, DataResultDated> dictionaryResultCache)
@@ -242,9 +242,9 @@ namespace Symenex.IQ.Extensions
                     IDictionaryEnumerator enumerator = this._hashtableParagraphsBLRequested.GetEnumerator();
                     while (enumerator.MoveNext())
                     {
-                        if (((ParagraphIQ)enumerator.Value).Document != null && !hashtableParagraphsChanged.ContainsKey((ParagraphIQ)enumerator.Value))
+                        if (((ParagraphIQ)enumerator.Value).Document != null && !hashtableParagraphsChanged.ContainsKey(enumerator.Value))
                         {
-                            hashtableParagraphsChanged.Add((ParagraphIQ)enumerator.Value, (ParagraphIQ)enumerator.Value);
+                            hashtableParagraphsChanged.Add(enumerator.Value, enumerator.Value);
                         }
                     }
                     this._hashtableParagraphsBLRequested.Clear();
@@ -326,21 +326,20 @@ namespace Symenex.IQ.Extensions
         /// dictionaries; Add throws if that Id is already present.
         /// </summary>
         private static string InsertNewParagraph(DocumentIQ documentIQ, Dictionary<string, Paragraph> dictionaryWordParagraphById,
-            ref Paragraph paragraphWord, Paragraph paragraphWordWithKnownId, bool AddBeforeBase)
+            ref Paragraph paragraphWord, Paragraph paragraphWordWithKnownId, bool boolAddBefore)
         {
-            int iLength = 0;
-            if (AddBeforeBase)
+            int intIndexOffset = 0;
+            if (boolAddBefore)
             {
-                iLength = 0;
+                intIndexOffset = 0;
             }
             else
             {
-                iLength = 1;
+                intIndexOffset = 1;
             }
-            ParagraphIQ paragraphNew = null;
-            paragraphNew = documentIQ.InsertParagraph(
+            ParagraphIQ paragraphNew = documentIQ.InsertParagraph(
                 documentIQ.DictionaryParagraphId[paragraphWordWithKnownId.ID].Position.StoryType,
-                documentIQ.DictionaryParagraphId[paragraphWordWithKnownId.ID].Position.ParagraphIndex + iLength);
+                documentIQ.DictionaryParagraphId[paragraphWordWithKnownId.ID].Position.ParagraphIndex + intIndexOffset);
             SentenceIQ sentenceNew = paragraphNew.InsertSentence(paragraphNew.Position.StoryType, 0);
             WordIQ wordNew = sentenceNew.InsertWord(0, 0);
             wordNew.InsertCharacter(0, 'W', string.Empty, string.Empty, string.Empty, string.Empty, eFontEffect.None,
@@ -426,14 +425,14 @@ namespace Symenex.IQ.Extensions
 
         private void ClearDataResults()
         {
-            List<string> DictionaryKeys = _dictionaryResultCache.Keys.ToList();
-            if (DictionaryKeys.Count <= 0) return;
-            for (int i = 0; i < DictionaryKeys.Count; i++)
+            List<string> listResultKeys = _dictionaryResultCache.Keys.ToList();
+            if (listResultKeys.Count <= 0) return;
+            for (int i = 0; i < listResultKeys.Count; i++)
             {
-                if (!string.IsNullOrEmpty(DictionaryKeys[i]) && _dictionaryResultCache.ContainsKey(DictionaryKeys[i])
-                    && _dictionaryResultCache[DictionaryKeys[i]] != null && _dictionaryResultCache[DictionaryKeys[i]].DataResultData != null)
+                if (!string.IsNullOrEmpty(listResultKeys[i]) && _dictionaryResultCache.ContainsKey(listResultKeys[i])
+                    && _dictionaryResultCache[listResultKeys[i]] != null && _dictionaryResultCache[listResultKeys[i]].DataResultData != null)
                 {
-                    _dictionaryResultCache[DictionaryKeys[i]].DataResultData.Reset();
+                    _dictionaryResultCache[listResultKeys[i]].DataResultData.Reset();
                 }
             }
         }
@@ -562,7 +561,7 @@ namespace Symenex.IQ.Extensions
                 // Get the list of definitions of all linked terms. This list will be existing to the readingtips
                 if (this._dictionaryLinkedTerms != null)
                 {
-                    var listToken = new List<DescriptionIQ>();
+                    var listLinkedTermDescriptions = new List<DescriptionIQ>();
                     var dictionaryLinkedDefinitionsByText = new Dictionary<string, List<GroupWordsIQ>>();
                     var keys = this._dictionaryLinkedTerms.Keys.ToList();
                     foreach (var key in keys)
@@ -576,10 +575,10 @@ namespace Symenex.IQ.Extensions
                         // definition name. A key without the token throws here.
                         var listOfDefinitions = GetLinkedTermsDefinitions(this._dictionaryLinkedTerms[key].Item2, this._dictionaryLinkedTerms[key].Item1,
                             dictionaryLinkedDefinitionsByText, this._dictionaryLinkedIDs[key], key.Split(Filters.LINK_TERM_DEFINITION_SPLIT_TOKEN)[1], this._dataObjectIQ, this._dispatcher);
-                        listToken.AddRange(listOfDefinitions);
+                        listLinkedTermDescriptions.AddRange(listOfDefinitions);
                     }
 
-                    this._dataObjectIQ.GetRunDescriptions(eDescriptionType.LinkedDocumentTerms).AddRange(listToken);
+                    this._dataObjectIQ.GetRunDescriptions(eDescriptionType.LinkedDocumentTerms).AddRange(listLinkedTermDescriptions);
 
                     // Will be used to report the number of linked documents involved with those terms
                     var linkedDocumentNumbers = new List<string>();
@@ -680,7 +679,7 @@ namespace Symenex.IQ.Extensions
         {
             try
             {
-                object objectView = (object)document.ActiveWindow.View;
+                object objectView = document.ActiveWindow.View;
                 // These properties are read by late binding; if a property is missing or throws,
                 // the method returns false.
                 WdRevisionsView revisionsView = (WdRevisionsView)objectView.GetType().InvokeMember("RevisionsView",
@@ -704,7 +703,7 @@ namespace Symenex.IQ.Extensions
         {
             try
             {
-                object objectView = (object)document.ActiveWindow.View;
+                object objectView = document.ActiveWindow.View;
                 object objectRevisionsFilter = objectView.GetType().InvokeMember("RevisionsFilter",
                     BindingFlags.GetProperty, null, objectView, null);
 

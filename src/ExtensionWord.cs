@@ -38,7 +38,7 @@ namespace Symenex.IQ.Extensions
     {
         public event CloseEventHandler Close;
 
-        readonly ITocParagraphFinder _tableBasedtocParagraphFinder = new TableTocParagraphFinder();
+        readonly ITocParagraphFinder _tableBasedTocParagraphFinder = new TableTocParagraphFinder();
         string _stringTmpPath = string.Empty;
 
         private Dictionary<string, Paragraph> _dictionaryWordParagraphById = new Dictionary<string, Paragraph>();
@@ -152,7 +152,7 @@ namespace Symenex.IQ.Extensions
         private string _getDocumentNameResult;
         private List<String> _getDefinedTermsResult;
 
-        private string _stringintWordInstanceHash;
+        private string _stringWordInstanceId;
         private string _stringDocumentNameAdjusted;
 
         private IProgressContext _progressContext;
@@ -165,8 +165,8 @@ namespace Symenex.IQ.Extensions
         private bool _isSynchActive = true;
         private bool _isSynchronizingPanel;
         public event EventHandler SelectionChanged;
-        private PropertyChangedEventHandler ae;
-        public event PropertyChangedEventHandler PropertyChanged { add { ae += value; } remove { ae -= value; } }
+        private PropertyChangedEventHandler _propertyChanged;
+        public event PropertyChangedEventHandler PropertyChanged { add { _propertyChanged += value; } remove { _propertyChanged -= value; } }
         private bool _hadUntiedParagraph;
 
         /// <summary>
@@ -562,7 +562,7 @@ namespace Symenex.IQ.Extensions
             System.Collections.Hashtable settingsHashtable = (System.Collections.Hashtable)DataObjectIQ.SideFilters[eSideFilterType.Application_Settings]["Application_Settings"][eSideFilterTriggersCollectionType.IQGuiAction];
             if (settingsHashtable.ContainsKey(stringSettingsType))
             {
-                bool boolFormatSaved = _document.Application.Options.WarnBeforeSavingPrintingSendingMarkup;
+                bool boolWarnBeforeSavingMarkup = _document.Application.Options.WarnBeforeSavingPrintingSendingMarkup;
                 bool boolConfirmConversion = _document.Application.Options.ConfirmConversions;
                 try
                 {
@@ -582,7 +582,7 @@ namespace Symenex.IQ.Extensions
                     // Word prompts for markup and conversion are turned off while the settings
                     // window runs. The finally block turns them back on only if they were on
                     // before, so the user's options are kept.
-                    if (boolFormatSaved)
+                    if (boolWarnBeforeSavingMarkup)
                     {
                         _document.Application.Options.WarnBeforeSavingPrintingSendingMarkup = false;
                     }
@@ -599,7 +599,7 @@ namespace Symenex.IQ.Extensions
                 }
                 finally
                 {
-                    if (boolFormatSaved)
+                    if (boolWarnBeforeSavingMarkup)
                     {
                         _document.Application.Options.WarnBeforeSavingPrintingSendingMarkup = true;
                     }
