@@ -183,8 +183,8 @@ namespace Symenex.IQ.Extensions
         }
 
         /// <summary>
-        /// When a paragraph was untied, Ctrl+Z also reverts that edit. The flag is never cleared in
-        /// the code shown.
+        /// When a paragraph was untied, Ctrl+Z also reverts that edit. The flag is never cleared
+        /// once set.
         /// </summary>
         private void _appEvents_OnCtrlZPressed(object sender, ApplicationEventArgs e)
         {

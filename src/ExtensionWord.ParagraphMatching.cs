@@ -45,7 +45,7 @@ namespace Symenex.IQ.Extensions
         /// </summary>
         private List<ParagraphIQ> MatchChanges(List<Microsoft.Office.Interop.Word.Paragraph> paragraphsDocumentBased)
         {
-            var paragraphsIDS = new List<ParagraphIQ>();
+            var listParagraphReturn = new List<ParagraphIQ>();
             var mapIds = new Hashtable();
             for (var p = 0; p < paragraphsDocumentBased.Count; p++)
             {
@@ -101,7 +101,7 @@ namespace Symenex.IQ.Extensions
                         paragraph.ID = paragraphNew.Position.Id;
                         _documentIQ.DictionaryParagraphId.Add(paragraphNew.Position.Id, paragraphNew);
                         _dictionaryWordParagraphById.Add(paragraphNew.Position.Id, paragraph);
-                        paragraphsIDS.Add(paragraphNew);
+                        listParagraphReturn.Add(paragraphNew);
                         // Relink the new node to its neighbours on both sides by index within its
                         // story. Index 0 has no predecessor, and the last index has no successor,
                         // so null is linked there.
@@ -187,42 +187,42 @@ namespace Symenex.IQ.Extensions
                                 throw new Exception("Reset and Rerun") { Source = "Symenex" };
                             }
                         }
-                        var stringId1 = paragraphPrevious.ID;
-                        var stringId2 = paragraphIqPrevious.Position.Id;
+                        var stringIdPrevious = paragraphPrevious.ID;
+                        var stringIdIqPrevious = paragraphIqPrevious.Position.Id;
                         // if they are different
-                        if (string.CompareOrdinal(stringId1, stringId2) != 0)
+                        if (string.CompareOrdinal(stringIdPrevious, stringIdIqPrevious) != 0)
                         {
                             // Verify ID, and if ids are in the collection.
-                            if (_dictionaryWordParagraphById.ContainsKey(stringId2))
+                            if (_dictionaryWordParagraphById.ContainsKey(stringIdIqPrevious))
                             {
                                 // The stored Word paragraph for the old predecessor is now later
                                 // in the document than the current predecessor. Walk forward from
                                 // it and rebind each known ID to the Word paragraph that now holds
                                 // it, until the current predecessor's ID is reached.
                                 if (paragraphPrevious.Range.Start
-                                    > _dictionaryWordParagraphById[stringId2].Range.Start)
+                                    > _dictionaryWordParagraphById[stringIdIqPrevious].Range.Start)
                                 {
-                                    var paragraph2 = _dictionaryWordParagraphById[stringId2];
-                                    if (string.IsNullOrEmpty(paragraph2.ID))
+                                    var paragraphWalk = _dictionaryWordParagraphById[stringIdIqPrevious];
+                                    if (string.IsNullOrEmpty(paragraphWalk.ID))
                                     {
                                         throw new Exception("Reset and Rerun") { Source = "Symenex" };
                                     }
-                                    var id = paragraph2.ID;
-                                    while (id != stringId1)
+                                    var id = paragraphWalk.ID;
+                                    while (id != stringIdPrevious)
                                     {
                                         if (_dictionaryWordParagraphById.ContainsKey(id))
                                         {
-                                            _dictionaryWordParagraphById[id] = paragraph2;
+                                            _dictionaryWordParagraphById[id] = paragraphWalk;
                                         }
-                                        paragraph2 = paragraph2.Next();
+                                        paragraphWalk = paragraphWalk.Next();
                                         // A paragraph without an ID in the walk means the ID map
                                         // can no longer be trusted. The scan is aborted with
                                         // "Reset and Rerun" so that the caller can rebuild it.
-                                        if (string.IsNullOrEmpty(paragraph2.ID))
+                                        if (string.IsNullOrEmpty(paragraphWalk.ID))
                                         {
                                             throw new Exception("Reset and Rerun") { Source = "Symenex" };
                                         }
-                                        id = paragraph2.ID;
+                                        id = paragraphWalk.ID;
                                     }
                                 }
                                 else
@@ -230,28 +230,28 @@ namespace Symenex.IQ.Extensions
                                     // The old predecessor is at or before the current one, so walk
                                     // backwards instead, rebinding IDs until the current
                                     // predecessor's ID is reached.
-                                    var paragraph2 = _dictionaryWordParagraphById[stringId2];
-                                    if (string.IsNullOrEmpty(paragraph2.ID))
+                                    var paragraphWalk = _dictionaryWordParagraphById[stringIdIqPrevious];
+                                    if (string.IsNullOrEmpty(paragraphWalk.ID))
                                     {
                                         throw new Exception("Reset and Rerun") { Source = "Symenex" };
                                     }
-                                    var id = paragraph2.ID; 
+                                    var id = paragraphWalk.ID; 
                                     if (string.IsNullOrEmpty(id))
                                     {
                                         throw new Exception("The Application lost synch information. Please refresh all data.");
                                     }
-                                    while (id != stringId1)
+                                    while (id != stringIdPrevious)
                                     {
                                         if (_dictionaryWordParagraphById.ContainsKey(id))
                                         {
-                                            _dictionaryWordParagraphById[id] = paragraph2;
+                                            _dictionaryWordParagraphById[id] = paragraphWalk;
                                         }
-                                        paragraph2 = paragraph2.Previous();
-                                        if (string.IsNullOrEmpty(paragraph2.ID))
+                                        paragraphWalk = paragraphWalk.Previous();
+                                        if (string.IsNullOrEmpty(paragraphWalk.ID))
                                         {
                                             throw new Exception("Reset and Rerun") { Source = "Symenex" };
                                         }
-                                        id = paragraph2.ID;
+                                        id = paragraphWalk.ID;
                                     }
                                 }
                             }
@@ -271,20 +271,20 @@ namespace Symenex.IQ.Extensions
                             // Reposition paragraph in paragraphs to investigate, add the paragraph previous to the one that is added to list.
                             // The reason for this step is that paragraphs inserted will be added to word document but as a node isolated from the
                             // numbering chain, from the paragraph preceding to the new one added.
-                            if (_dictionaryWordParagraphById.ContainsKey(stringId2))
+                            if (_dictionaryWordParagraphById.ContainsKey(stringIdIqPrevious))
                             {
-                                if (!string.IsNullOrEmpty(stringId2))
+                                if (!string.IsNullOrEmpty(stringIdIqPrevious))
                                 {
-                                    if (!mapIds.ContainsKey(stringId2))
+                                    if (!mapIds.ContainsKey(stringIdIqPrevious))
                                     {
                                         // Adding to the list while the outer for loop runs is
                                         // intended. The loop re-reads Count on every pass, so
                                         // appended paragraphs are visited later in this same loop.
-                                        paragraphsDocumentBased.Add(_dictionaryWordParagraphById[stringId2]);
-                                        mapIds.Add(stringId2, stringId2);
+                                        paragraphsDocumentBased.Add(_dictionaryWordParagraphById[stringIdIqPrevious]);
+                                        mapIds.Add(stringIdIqPrevious, stringIdIqPrevious);
                                     }
                                 }
-                                var paragraphNext = _dictionaryWordParagraphById[stringId2].Next();
+                                var paragraphNext = _dictionaryWordParagraphById[stringIdIqPrevious].Next();
                                 if (paragraphNext != null)
                                 {
                                     var paragraphNextId = paragraphNext.ID;
@@ -314,11 +314,11 @@ namespace Symenex.IQ.Extensions
                     {
                         var paragraphIQ = _documentIQ.DictionaryParagraphId[stringParagragraphId];
                         paragraphIQ.ForceReprocessing = _boolParagraphForceProcessing;
-                        paragraphsIDS.Add(paragraphIQ);
+                        listParagraphReturn.Add(paragraphIQ);
                     }
                 }
             }
-            return paragraphsIDS;
+            return listParagraphReturn;
         }
         private string GetRangeText(Microsoft.Office.Interop.Word.Range range, Hashtable mapNewWords)
         {
@@ -347,12 +347,12 @@ namespace Symenex.IQ.Extensions
                     }
                     if (stringTextIncludingFields.Contains(DocumentIQ.FIELD_CODE_START))
                     {
-                        var fields = 0;
+                        var intFieldDepth = 0;
                         var fieldPosition = 1;
                         var fieldText = string.Empty;
                         var characterPosition = 0;
                         var weAreInField = false;
-                        // fields counts nesting depth, so only the outermost start and end of a
+                        // intFieldDepth counts nesting depth, so only the outermost start and end of a
                         // field change position. Example: a field whose result is "12" and that
                         // starts at position 5 adds keys 5 and 7. Characters inside the field do
                         // not advance the position.
@@ -360,7 +360,7 @@ namespace Symenex.IQ.Extensions
                         {
                             if (stringTextIncludingFields[c] == DocumentIQ.FIELD_CODE_START)
                             {
-                                if (fields == 0)
+                                if (intFieldDepth == 0)
                                 {
                                     if (!mapNewWords.ContainsKey(characterPosition))
                                     {
@@ -390,13 +390,13 @@ namespace Symenex.IQ.Extensions
                                     }
                                     weAreInField = true;
                                 }
-                                ++fields;
+                                ++intFieldDepth;
                                 ++fieldPosition;
                             }
                             else if (stringTextIncludingFields[c] == DocumentIQ.FIELD_CODE_END)
                             {
-                                --fields;
-                                if (fields == 0)
+                                --intFieldDepth;
+                                if (intFieldDepth == 0)
                                 {
                                     weAreInField = false;
                                     // Skipping the closing character keeps it from being counted
@@ -478,14 +478,14 @@ namespace Symenex.IQ.Extensions
                     if (documentIQ.DictionaryParagraphId.ContainsKey(toc.Range.Paragraphs[1].ID)
                         && documentIQ.DictionaryParagraphId.ContainsKey(toc.Range.Paragraphs[toc.Range.Paragraphs.Count].ID))
                     {
-                        var paragraphIQ1 = documentIQ.DictionaryParagraphId[toc.Range.Paragraphs[1].ID];
-                        var paragraphIQ2 = documentIQ.DictionaryParagraphId[toc.Range.Paragraphs[toc.Range.Paragraphs.Count].ID];
+                        var paragraphIQFirst = documentIQ.DictionaryParagraphId[toc.Range.Paragraphs[1].ID];
+                        var paragraphIQLast = documentIQ.DictionaryParagraphId[toc.Range.Paragraphs[toc.Range.Paragraphs.Count].ID];
                         // Every model paragraph from the first to the last TOC paragraph is
                         // marked. This follows NextParagraph and stops at null or past the last
                         // index.
-                        for (var paragraph = paragraphIQ1;
+                        for (var paragraph = paragraphIQFirst;
                             paragraph != null
-                            && paragraph.Position.ParagraphIndex <= paragraphIQ2.Position.ParagraphIndex;
+                            && paragraph.Position.ParagraphIndex <= paragraphIQLast.Position.ParagraphIndex;
                             paragraph = paragraph.NextParagraph)
                         {
                             returnValue[paragraph.Position.ParagraphPositionHash] = true;
@@ -497,7 +497,7 @@ namespace Symenex.IQ.Extensions
             {
                 foreach (
                     var paragraphIQ in
-                        documentIQ.StoriesParagraphs[StoryType.MainWordBody].Select((t, p) => documentIQ.StoriesParagraphs[StoryType.MainWordBody][p])
+                        documentIQ.StoriesParagraphs[StoryType.MainWordBody]
                                   .Where(paragraphIQ => !returnValue.ContainsKey(paragraphIQ.Position.ParagraphPositionHash)))
                 {
                     // A heuristic for paragraphs outside a real TOC field. A candidate must have
@@ -510,12 +510,12 @@ namespace Symenex.IQ.Extensions
                         if (words != null
                             && words.Count > 3)
                         {
-                            var pars = new List<WordIQ>();
+                            var listWordsPassed = new List<WordIQ>();
                             // Find last number, and if it's to the right of TAB, we have a candidate
                             // even though there is a numbering pattern in the paragraph and
                             // there are separate TAB in the TOC we can't rely on Tabs in paragraph
                             // properties because of the legacy TOC.
-                            var wordLastNumber = DocumentIQ.SlideToNumberSameParagraph(words[words.Count - 1], pars, 1);
+                            var wordLastNumber = DocumentIQ.SlideToNumberSameParagraph(words[words.Count - 1], listWordsPassed, 1);
                             if (wordLastNumber != null && !wordLastNumber.NumberingPattern && wordLastNumber.NextParagraphWord != null)
                             {
                                 if (wordLastNumber.NextParagraphWord.WordType == eWordType.PARAGRAPH
@@ -554,12 +554,12 @@ namespace Symenex.IQ.Extensions
                         if (words != null
                             && words.Count > 3)
                         {
-                            var pars = new List<WordIQ>();
+                            var listWordsPassed = new List<WordIQ>();
                             // Find last number, and if it's to the right of TAB, we have a candidate
                             // even though there is a numbering pattern in the paragraph and
                             // there are separate TAB in the TOC we can't rely on Tabs in paragraph
                             // properties because of the legacy TOC.
-                            var wordLastNumber = DocumentIQ.SlideToNumberSameParagraph(words[words.Count - 1], pars, 1);
+                            var wordLastNumber = DocumentIQ.SlideToNumberSameParagraph(words[words.Count - 1], listWordsPassed, 1);
                             if (wordLastNumber != null && !wordLastNumber.NumberingPattern && wordLastNumber.NextParagraphWord != null)
                             {
                                 if (wordLastNumber.NextParagraphWord.WordType == eWordType.PARAGRAPH
@@ -664,10 +664,10 @@ namespace Symenex.IQ.Extensions
                         }
                     }
                 }
-                var paragraphIQ1 = documentIQ.DictionaryParagraphId[toa.Range.Paragraphs[1].ID];
-                var paragraphIQ2 = documentIQ.DictionaryParagraphId[toa.Range.Paragraphs[toa.Range.Paragraphs.Count].ID];
-                for (var paragraph = paragraphIQ1;
-                    paragraph.Position.ParagraphIndex <= paragraphIQ2.Position.ParagraphIndex;
+                var paragraphIQFirst = documentIQ.DictionaryParagraphId[toa.Range.Paragraphs[1].ID];
+                var paragraphIQLast = documentIQ.DictionaryParagraphId[toa.Range.Paragraphs[toa.Range.Paragraphs.Count].ID];
+                for (var paragraph = paragraphIQFirst;
+                    paragraph.Position.ParagraphIndex <= paragraphIQLast.Position.ParagraphIndex;
                     paragraph = paragraph.NextParagraph)
                 {
                     returnValue[paragraph.Position.ParagraphPositionHash] = true;
@@ -703,7 +703,7 @@ namespace Symenex.IQ.Extensions
                 characterList.Add(childCharacter);
             }
             var textExtendedChild = new TextExtendedIQ(characterList);
-            var filtersCharacterMap = (Hashtable)((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFilters)[eSideFilterType.CheckSpellingSecondary]["CharacterMap"][eSideFilterTriggersCollectionType.GroupWords];
+            var filtersCharacterMap = (Hashtable)DataObjectIQ.SideFilters[eSideFilterType.CheckSpellingSecondary]["CharacterMap"][eSideFilterTriggersCollectionType.GroupWords];
             return new GroupWordsIQ(textExtendedChild, textExtendedChild, filtersCharacterMap, Dispatcher);
         }
         /// <summary>

@@ -186,8 +186,8 @@ namespace Symenex.IQ.Extensions
             var dictionaryParagraphsToProcess = new Dictionary<string, Paragraph>();
             // The key is the position in paragraphsToProcess where the paragraphs of a re-created
             // table row are inserted later. The value is the list of paragraphs in that row.
-            var sortList = new SortedList<int, List<Paragraph>>();
-            var add = 0;
+            var sortedListRowParagraphs = new SortedList<int, List<Paragraph>>();
+            var intInsertedCount = 0;
             for (var i = 0; i < paragraphsToProcess.Count; i++)
             {
                 var addParagraph = true;
@@ -225,11 +225,11 @@ namespace Symenex.IQ.Extensions
                                 // The numbering is then applied again to the previous paragraph,
                                 // using the list type saved just above.
                                 paragraphToProcess.Range.ListFormat.RemoveNumbers();
-                                var currentParagraph1 = paragraphToProcess.Range.End - 1;
-                                object start = currentParagraph1;
-                                object end = currentParagraph1;
-                                var paragraph = _document.Range(ref start, ref end);
-                                UntieParagraphs(paragraph);
+                                var intPosition = paragraphToProcess.Range.End - 1;
+                                object start = intPosition;
+                                object end = intPosition;
+                                var currentRange = _document.Range(ref start, ref end);
+                                UntieParagraphs(currentRange);
                                 // Only the default branch passes this flag, so only template-based
                                 // lists continue the previous list.
                                 object continuePreviousList = true;
@@ -257,21 +257,21 @@ namespace Symenex.IQ.Extensions
                             }
                             else
                             {
-                                var currentParagraph1 = paragraphToProcess.Previous().Range.End - 1;
-                                object start = currentParagraph1;
-                                object end = currentParagraph1;
+                                var intPosition = paragraphToProcess.Previous().Range.End - 1;
+                                object start = intPosition;
+                                object end = intPosition;
 
                                 var currentRange = _document.Range(ref start, ref end);
                                 if (currentRange.Paragraphs[1].Next() != null)
                                 {
-                                    if (currentRange.Paragraphs[1].Range.Text.EndsWith("\r\u0007"))
+                                    if (currentRange.Paragraphs[1].Range.Text.EndsWith(DocumentIQ.TABLE_OBJECT_END))
                                     {
                                         addParagraph = false;
                                         try
                                         {
-                                            currentParagraph1 = paragraphToProcess.Range.End - 1;
-                                            start = currentParagraph1;
-                                            end = currentParagraph1;
+                                            intPosition = paragraphToProcess.Range.End - 1;
+                                            start = intPosition;
+                                            end = intPosition;
                                             currentRange = _document.Range(ref start, ref end);
                                             _document.Application.ScreenRefresh();
                                             // Screen updating is turned off while the row is
@@ -298,16 +298,16 @@ namespace Symenex.IQ.Extensions
                                             // key adds the running offset so that later inserts
                                             // line up with the earlier ones.
                                             i--;
-                                            sortList.Add(i + add, new List<Paragraph>());
+                                            sortedListRowParagraphs.Add(i + intInsertedCount, new List<Paragraph>());
                                             for (var n = 1; n <= row.Range.Paragraphs.Count; n++)
                                             {
-                                                sortList[i + add].Add(row.Range.Paragraphs[n]);
+                                                sortedListRowParagraphs[i + intInsertedCount].Add(row.Range.Paragraphs[n]);
                                             }
 
                                             // The offset grows by the number of paragraphs queued
                                             // for this row, so the next key accounts for rows that
                                             // will already have been inserted before it.
-                                            add += sortList[i + add].Count;
+                                            intInsertedCount += sortedListRowParagraphs[i + intInsertedCount].Count;
                                         }
                                         finally
                                         {
@@ -345,23 +345,21 @@ namespace Symenex.IQ.Extensions
                                 var paragraphPrevious = _dictionaryWordParagraphById[_documentIQ.DictionaryParagraphId[idParagraph].PreviousParagraph.Position.Id];
                                 if (paragraphPrevious.Next() != null)
                                 {
-                                    var nextParagraph = _dictionaryWordParagraphById[_documentIQ.DictionaryParagraphId[idParagraph].PreviousParagraph.Position.Id];
-                                    if (nextParagraph.Next().ID == idParagraph)
+                                    if (paragraphPrevious.Next().ID == idParagraph)
                                     {
-                                        var paragraphNext = _dictionaryWordParagraphById[_documentIQ.DictionaryParagraphId[idParagraph].PreviousParagraph.Position.Id];
                                         // The model's previous paragraph is followed in Word by a
                                         // paragraph that carries this id but starts at a different
                                         // place. That means two paragraphs share the id, so the
                                         // map is pointed at the one that follows the model's
                                         // previous paragraph.
-                                        if (paragraphNext.Next().Range.Start != paragraphToProcess.Range.Start)
+                                        if (paragraphPrevious.Next().Range.Start != paragraphToProcess.Range.Start)
                                         {
                                             addParagraph = false;
                                             _dictionaryWordParagraphById[idParagraph] = _dictionaryWordParagraphById[_documentIQ.DictionaryParagraphId[idParagraph].PreviousParagraph.Position.Id].Next();
                                             var paragraphPrevious1 = paragraphToProcess.Previous();
-                                            var currentParagraph1 = paragraphPrevious1.Range.End - 1;
-                                            object start = currentParagraph1;
-                                            object end = currentParagraph1;
+                                            var intPosition = paragraphPrevious1.Range.End - 1;
+                                            object start = intPosition;
+                                            object end = intPosition;
 
                                             var currentRange = _document.Range(ref start, ref end);
                                             UntieParagraphs(currentRange);
@@ -381,36 +379,36 @@ namespace Symenex.IQ.Extensions
                 }
             }
 
-            if (sortList.Count > 0)
+            if (sortedListRowParagraphs.Count > 0)
             {
                 // SortedList enumerates its keys in ascending order. Each key already includes the
                 // paragraphs inserted before it, so the inserts can be done in that order.
-                foreach (var index in sortList.Keys)
+                foreach (var index in sortedListRowParagraphs.Keys)
                 {
-                    paragraphsToProcess.InsertRange(index, sortList[index]);
+                    paragraphsToProcess.InsertRange(index, sortedListRowParagraphs[index]);
                 }
 
                 // After the rows are re-created, the first paragraph with each id is kept and
                 // later repeats are dropped. Paragraphs without ids are always kept.
                 var hashtable = new Hashtable();
-                var refactoredParagraphs = new List<Paragraph>();
+                var listUniqueParagraphs = new List<Paragraph>();
                 foreach (var paragraph in paragraphsToProcess)
                 {
                     var idParagraph = paragraph.ID;
                     if (string.IsNullOrEmpty(idParagraph))
                     {
-                        refactoredParagraphs.Add(paragraph);
+                        listUniqueParagraphs.Add(paragraph);
                     }
                     else if (!hashtable.ContainsKey(idParagraph))
                     {
-                        refactoredParagraphs.Add(paragraph);
+                        listUniqueParagraphs.Add(paragraph);
                         hashtable.Add(idParagraph, idParagraph);
                     }
                 }
 
                 paragraphsToProcess.Clear();
-                paragraphsToProcess.AddRange(refactoredParagraphs);
-                refactoredParagraphs.Clear();
+                paragraphsToProcess.AddRange(listUniqueParagraphs);
+                listUniqueParagraphs.Clear();
             }
 
             return fNeedsReschedule;
@@ -437,9 +435,9 @@ namespace Symenex.IQ.Extensions
 
             // With fewer than two ids left there is no range to extend.
             if (previouslySelectedParagraphs.Count < 2) return;
-            foreach (var paragraph in previouslySelectedParagraphs)
+            foreach (var paragraphId in previouslySelectedParagraphs)
             {
-                if (!hashTable.ContainsKey(paragraph)) hashTable.Add(paragraph, paragraph);
+                if (!hashTable.ContainsKey(paragraphId)) hashTable.Add(paragraphId, paragraphId);
             }
             // This assumes paragraphsToProcess is not empty and that its first id is a key in the
             // model dictionary; otherwise the lookup throws.
@@ -482,13 +480,13 @@ namespace Symenex.IQ.Extensions
                 // The flag is set before the lock is taken, so a second call while one is in
                 // progress returns at once instead of waiting.
                 _isSynchronizingPanel = true;
-                var @lock = false;
+                var boolLockTaken = false;
                 var timerProcessDataSynchro = _timerProcessData;
                 try
                 {
-                    // The overload with a ref flag sets @lock only when the lock was really taken,
+                    // The overload with a ref flag sets boolLockTaken only when the lock was really taken,
                     // so Exit runs only after a successful Enter.
-                    Monitor.Enter(timerProcessDataSynchro, ref @lock);
+                    Monitor.Enter(timerProcessDataSynchro, ref boolLockTaken);
                     try
                     {
                         _dateTimeDocumentLastChanged = DateTime.Now;
@@ -506,7 +504,7 @@ namespace Symenex.IQ.Extensions
                 }
                 finally
                 {
-                    if (@lock)
+                    if (boolLockTaken)
                     {
                         Monitor.Exit(timerProcessDataSynchro);
                     }
@@ -542,7 +540,7 @@ namespace Symenex.IQ.Extensions
             var listParagraphReturn = new List<ParagraphIQ>();
             if (previouslySelectedParagraphs != null)
             {
-                var previousParagraphId = string.Empty;
+                var stringParagraphText = string.Empty;
                 var hashTableForParagraphsAlreadyFound = new Hashtable();
                 for (var i = 0; i < previouslySelectedParagraphs.Count; i++)
                 {
@@ -558,7 +556,7 @@ namespace Symenex.IQ.Extensions
                         // id. An empty text afterwards means the paragraph is treated as deleted.
                         if (paragraph.ID == id)
                         {
-                            previousParagraphId = GetRangeText(paragraph.Range, rangeTextTable);
+                            stringParagraphText = GetRangeText(paragraph.Range, rangeTextTable);
                         }
                     }
                     catch (COMException)
@@ -566,33 +564,32 @@ namespace Symenex.IQ.Extensions
                         continue;
                     }
 
-                    var idIQ = paragraphIQ.TextAll;
                     var idIQPrevious = paragraphIQ.PreviousParagraph != null && paragraphIQ.PreviousParagraph.Position.Id != null ? paragraphIQ.PreviousParagraph.Position.Id : string.Empty;
                     var idCurrent = paragraph.Previous() != null && paragraph.Previous().ID != null ? paragraph.Previous().ID : string.Empty;
-                    if (string.CompareOrdinal(idCurrent, idIQPrevious) != 0 || string.IsNullOrEmpty(previousParagraphId))
+                    if (string.CompareOrdinal(idCurrent, idIQPrevious) != 0 || string.IsNullOrEmpty(stringParagraphText))
                     {
                         // The paragraph is treated as deleted when its text could not be read, or
                         // when its Word predecessor was already matched for an earlier paragraph.
-                        if (hashTableForParagraphsAlreadyFound.ContainsKey(idCurrent) || string.IsNullOrEmpty(previousParagraphId))
+                        if (hashTableForParagraphsAlreadyFound.ContainsKey(idCurrent) || string.IsNullOrEmpty(stringParagraphText))
                         {
                             var index = paragraphIQ.Position.ParagraphIndex;
                             var storyType = paragraphIQ.Position.StoryType;
                             _documentIQ.DeleteParagraph(paragraphIQ.Position.StoryType, paragraphIQ.Position.ParagraphIndex);
-                            ParagraphIQ paragraphIqToDelete = null;
+                            ParagraphIQ paragraphIqAtIndex = null;
                             // After the delete, the model paragraph that now sits at the old index
                             // is relinked on both sides. If the index is past the end, the last
                             // paragraph of the story is used instead.
                             if (index < _documentIQ.StoriesParagraphs[storyType].Count)
                             {
-                                paragraphIqToDelete = _documentIQ.StoriesParagraphs[storyType][index];
+                                paragraphIqAtIndex = _documentIQ.StoriesParagraphs[storyType][index];
                             }
                             else
                             {
-                                paragraphIqToDelete = _documentIQ.StoriesParagraphs[storyType][_documentIQ.StoriesParagraphs[storyType].Count - 1];
+                                paragraphIqAtIndex = _documentIQ.StoriesParagraphs[storyType][_documentIQ.StoriesParagraphs[storyType].Count - 1];
                             }
 
-                            DocumentIQ.LinkParagraphs(paragraphIqToDelete.PreviousParagraph, paragraphIqToDelete);
-                            DocumentIQ.LinkParagraphs(paragraphIqToDelete, paragraphIqToDelete.NextParagraph);
+                            DocumentIQ.LinkParagraphs(paragraphIqAtIndex.PreviousParagraph, paragraphIqAtIndex);
+                            DocumentIQ.LinkParagraphs(paragraphIqAtIndex, paragraphIqAtIndex.NextParagraph);
                             _dictionaryWordParagraphById.Remove(id);
                             // The index steps back after RemoveAt, so the paragraph that moved
                             // into this slot is still checked.
@@ -635,7 +632,7 @@ namespace Symenex.IQ.Extensions
                     if (!hashTableForParagraphsAlreadyFound.ContainsKey(idCurrent)) hashTableForParagraphsAlreadyFound.Add(idCurrent, idCurrent);
                     // This is cleared so that the empty-text check on the next paragraph does not
                     // see this paragraph's text.
-                    previousParagraphId = string.Empty;
+                    stringParagraphText = string.Empty;
                 }
 
                 // Only ids still present in both the Word map and the model are returned, in the
