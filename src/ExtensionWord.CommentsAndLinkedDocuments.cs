@@ -250,8 +250,7 @@ namespace Symenex.IQ.Extensions
             // The instance id is the hash code of the Word application object, so the key is only
             // meant to be unique within a running session and is compared against ids the
             // coordinator returns.
-            string wordInstanceId = _word.GetHashCode().ToString();
-            return wordInstanceId;
+            return _word.GetHashCode().ToString();
         }
 
         /// <summary>
@@ -399,7 +398,7 @@ namespace Symenex.IQ.Extensions
 
         private string[] FindDocumentAmongLinked(string wordInstanceId, string fileNameAdjusted)
         {
-            return _linkedDocumentsObservableCollection.FirstOrDefault(linkedDocument => linkedDocument[0] == wordInstanceId && linkedDocument[1] == fileNameAdjusted);
+            return _linkedDocumentsObservableCollection.FirstOrDefault(linkedDocument => linkedDocument[(int)LinkedDocumentPropertiesEnum.WordInstanceId] == wordInstanceId && linkedDocument[(int)LinkedDocumentPropertiesEnum.FileNameAdjusted] == fileNameAdjusted);
         }
 
         private string[] CreateLinkedDocument(string wordInstanceId, string fileNameAdjusted, int fileId, bool isSelected)
@@ -408,10 +407,10 @@ namespace Symenex.IQ.Extensions
             // hold instance id, name, file id and the selected flag as strings, and any further
             // slots stay null.
             string[] linkedDocument = new string[Enum.GetValues(typeof(LinkedDocumentPropertiesEnum)).Length];
-            linkedDocument[0] = wordInstanceId;
-            linkedDocument[1] = fileNameAdjusted;
-            linkedDocument[2] = fileId.ToString();
-            linkedDocument[3] = isSelected.ToString();
+            linkedDocument[(int)LinkedDocumentPropertiesEnum.WordInstanceId] = wordInstanceId;
+            linkedDocument[(int)LinkedDocumentPropertiesEnum.FileNameAdjusted] = fileNameAdjusted;
+            linkedDocument[(int)LinkedDocumentPropertiesEnum.FileId] = fileId.ToString();
+            linkedDocument[(int)LinkedDocumentPropertiesEnum.Selected] = isSelected.ToString();
             return linkedDocument;
         }
 
@@ -437,11 +436,11 @@ namespace Symenex.IQ.Extensions
                 var items = _linkedDocumentsObservableCollection.ToList();
                 foreach (var linkedDocument in items)
                 {
-                    UnMergeLinkedDocumentTerms(linkedDocument[0], linkedDocument[1], linkedDocument[2]);
+                    UnMergeLinkedDocumentTerms(linkedDocument[(int)LinkedDocumentPropertiesEnum.WordInstanceId], linkedDocument[(int)LinkedDocumentPropertiesEnum.FileNameAdjusted], linkedDocument[(int)LinkedDocumentPropertiesEnum.FileId]);
                 }
                 foreach (var linkedDocument in items)
                 {
-                    MergeLinkedDocumentTerms(linkedDocument[0], linkedDocument[1], linkedDocument[2]);
+                    MergeLinkedDocumentTerms(linkedDocument[(int)LinkedDocumentPropertiesEnum.WordInstanceId], linkedDocument[(int)LinkedDocumentPropertiesEnum.FileNameAdjusted], linkedDocument[(int)LinkedDocumentPropertiesEnum.FileId]);
                 }
                 ProgressBarFinish();
             }
@@ -668,7 +667,7 @@ namespace Symenex.IQ.Extensions
                     }
                     if (_filters == null)
                     {
-                        _filters = new Filters((object)_document, _documentIQ, _stringTmpPath);
+                        _filters = new Filters(_document, _documentIQ, _stringTmpPath);
                     }
                     if (_preProcess == null)
                     {
@@ -766,7 +765,7 @@ namespace Symenex.IQ.Extensions
             _document.ActiveWindow.View.ShowFieldCodes = false;
             _boolShowFieldCodes = _document.ActiveWindow.View.ShowFieldCodes;
             _boolShowHiddenText = IsShowHiddenTextForDocument(_document);
-            if (_document.ActiveWindow.View.ShowAll == true)
+            if (_document.ActiveWindow.View.ShowAll)
             {
                 _boolShowHiddenText = true;
             }

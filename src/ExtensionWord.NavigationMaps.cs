@@ -216,10 +216,9 @@ namespace Symenex.IQ.Extensions
             // measured inside the right story, whatever story the paragraph lives in.
             rangeStory.Start = range.Start;
             rangeStory.End = range.Start;
-            Range rangeMove = rangeStory;
             object unit = WdUnits.wdCharacter;
             object missing = Type.Missing;
-            rangeMove.Move(ref unit, ref missing);
+            rangeStory.Move(ref unit, ref missing);
             // Move collapses the range one character forward, so Start minus one gives the story
             // position Word actually uses for the paragraph start.
             return rangeStory.Start - 1;
@@ -229,9 +228,9 @@ namespace Symenex.IQ.Extensions
         /// Checks if field is in deleted track changes range.
         /// </summary>
         /// <param name="mapDeleted">The map deleted.</param>
-        /// <param name="range">The range.</param>
-        /// <returns>if the specified range is in a track changes deletion.</returns>
-        private static bool CheckIfFieldIsInTrackingChangesDeletedRange(IEnumerable<int[]> mapDeleted, int range)
+        /// <param name="intPosition">The field's position.</param>
+        /// <returns>if the specified position is in a track changes deletion.</returns>
+        private static bool CheckIfFieldIsInTrackingChangesDeletedRange(IEnumerable<int[]> mapDeleted, int intPosition)
         {
             foreach (int[] pair in mapDeleted)
             {
@@ -240,7 +239,7 @@ namespace Symenex.IQ.Extensions
                 // 15, and both ends count as inside.
                 int deleteRangeEnd = pair[0] + pair[1];
 
-                if (range >= deleteRangeStart && range <= deleteRangeEnd)
+                if (intPosition >= deleteRangeStart && intPosition <= deleteRangeEnd)
                 {
                     return true;
                 }

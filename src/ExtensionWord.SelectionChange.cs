@@ -40,7 +40,7 @@ namespace Symenex.IQ.Extensions
                     // The selection is rebuilt from the story type and offsets stored in the
                     // event, because the live selection may have moved on by the time the queue
                     // reaches this item.
-                    var rangeSelected = (Range) _document.StoryRanges[eventArgsCurerent.SelectionStoryType];
+                    var rangeSelected = _document.StoryRanges[eventArgsCurerent.SelectionStoryType];
                     rangeSelected.Start = eventArgsCurerent.SelectionStart;
                     rangeSelected.End = eventArgsCurerent.SelectionEnd;
                     var previouslySelectedParagraphs = eventArgsCurerent.PreviouslySelectedParagraphs;
@@ -52,7 +52,7 @@ namespace Symenex.IQ.Extensions
                     if (currentTOCTOACount != _intTOCTOACount)
                         throw new Exception("Force Rerun");
                     if (currentTOCTOACount > 0)
-                        if (_document.ActiveWindow.View.ShowFieldCodes == true)
+                        if (_document.ActiveWindow.View.ShowFieldCodes)
                             _document.ActiveWindow.View.ShowFieldCodes = false;
                     try
                     {
@@ -190,14 +190,14 @@ namespace Symenex.IQ.Extensions
                             {
                                 if (currentParagraph.Range.ListFormat.ListType != WdListType.wdListNoNumbering)
                                 {
-                                    var listT = currentParagraph.Range.ListFormat.ListType;
+                                    var listType = currentParagraph.Range.ListFormat.ListType;
                                     var listTemplate = currentParagraph.Range.ListFormat.ListTemplate;
                                     currentParagraph.Range.ListFormat.RemoveNumbers();
                                     var endParagraphTo = currentParagraph.Range.End - 1;
                                     var paragraphArea = _document.Range(endParagraphTo, endParagraphTo);
                                     UntieParagraphs(paragraphArea);
-                                    object applyToSelection = true;
-                                    switch (listT)
+                                    object continuePreviousList = true;
+                                    switch (listType)
                                     {
                                         case WdListType.wdListBullet:
                                             currentParagraph.Previous().Range.ListFormat.ApplyBulletDefault();
@@ -214,7 +214,7 @@ namespace Symenex.IQ.Extensions
                                             object applyTo = WdListApplyTo.wdListApplyToSelection;
                                             object missing = Missing.Value;
                                             currentParagraph.Previous().Range.ListFormat.ApplyListTemplate(listTemplate,
-                                                ref applyToSelection,
+                                                ref continuePreviousList,
                                                 ref applyTo, ref missing);
                                             break;
                                     }
