@@ -33,10 +33,10 @@ namespace Symenex.IQ.Extensions
             {
                 if (_paragraphIndexes[storyType] > intIndex)
                 {
-                    object lngJump = _paragraphIndexes[storyType] - intIndex;
+                    object objectCount = _paragraphIndexes[storyType] - intIndex;
                     // Moves back by the difference from the cached position rather than indexing
                     // from the start.
-                    Paragraph paragraph = (Paragraph)_paragraphs[storyType].Previous(ref lngJump);
+                    Paragraph paragraph = _paragraphs[storyType].Previous(ref objectCount);
 
                     // The old COM object is released as soon as it is replaced, so Word does not
                     // keep one object per visited paragraph.
@@ -50,9 +50,9 @@ namespace Symenex.IQ.Extensions
                 }
                 else if (_paragraphIndexes[storyType] < intIndex)
                 {
-                    object lngJump = intIndex - _paragraphIndexes[storyType];
+                    object objectCount = intIndex - _paragraphIndexes[storyType];
                     Paragraph paragraph
-                        = (Paragraph)_paragraphs[storyType].Next(ref lngJump);
+                        = _paragraphs[storyType].Next(ref objectCount);
 
                     // Past the story's last paragraph there is none; the cached one stays.
                     if (paragraph == null)

@@ -11,7 +11,7 @@ namespace Symenex.IQ.Extensions
         private const string TocTag = "TABLE OF CONTENTS";
 
         //When looking for the toc-table, two consecutive non-empty paragraphs before it are tolerated
-        //One after the tag TOC_Tag, and one before the table.
+        //One after the tag TocTag, and one before the table.
         private const int MaxNonEmptyParagraphsBetweenTocTagAndTocTable = 1;
 
         public List<ParagraphIQ> Paragraphs { get; set; }

@@ -67,13 +67,13 @@ namespace Symenex.IQ.Extensions
             {
                 if (hashtableParagraphsTouched.Count > 0)
                 {
-                    IDictionaryEnumerator withEnum = hashtableParagraphsTouched.GetEnumerator();
-                    while (withEnum.MoveNext())
+                    IDictionaryEnumerator enumerator = hashtableParagraphsTouched.GetEnumerator();
+                    while (enumerator.MoveNext())
                     {
                         // This should never happen, but the supplemental check is a defense against some bizarre, not-yet-understood, situation that may occur.
-                        if (((ParagraphIQ)withEnum.Value).Document != null)
+                        if (((ParagraphIQ)enumerator.Value).Document != null)
                         {
-                            listTouchedParagraphsToOrder.Add((ParagraphIQ)withEnum.Value);
+                            listTouchedParagraphsToOrder.Add((ParagraphIQ)enumerator.Value);
                         }
                     }
 
@@ -165,7 +165,7 @@ namespace Symenex.IQ.Extensions
             bool boolShowFieldCodes, bool boolShowHiddenText)
         {
             Range range;
-            StoryType wordStoryType;
+            StoryType storyType;
             TextIQ textIQNewMeaning;
             int j, k, l;
             TextIQ textIQCurrent;
@@ -177,22 +177,22 @@ namespace Symenex.IQ.Extensions
             if (listToCompare.Count > 0)
             {
                 range = _rangeHelper.GetRange(listToCompare);
-                wordStoryType = StoryType.Undefined;
+                storyType = StoryType.Undefined;
                 // Footnote and endnote ranges get their own story type so paragraph indexes are
                 // resolved in the right story; anything else is Undefined.
                 switch (range.StoryType)
                 {
                     case WdStoryType.wdMainTextStory:
-                        wordStoryType = StoryType.Body;
+                        storyType = StoryType.Body;
                         break;
                     case WdStoryType.wdFootnotesStory:
-                        wordStoryType = StoryType.Footnote;
+                        storyType = StoryType.Footnote;
                         break;
                     case WdStoryType.wdEndnotesStory:
-                        wordStoryType = StoryType.Endnote;
+                        storyType = StoryType.Endnote;
                         break;
                     default:
-                        wordStoryType = StoryType.Undefined;
+                        storyType = StoryType.Undefined;
                         break;
                 }
 
@@ -221,7 +221,7 @@ namespace Symenex.IQ.Extensions
 
                     for (l = 0; l < listToCompare.Count; l++)
                     {
-                        textIQNewMeaning.SetParagraphIndex(l + j, wordStoryType);
+                        textIQNewMeaning.SetParagraphIndex(l + j, storyType);
                         
                         // Updates numbering text is applicable.
                         if (textIQNewMeaning.ParagraphNumberingElement != null)
@@ -348,13 +348,13 @@ namespace Symenex.IQ.Extensions
 
 
             Range changedRange = this._rangeHelper.GetRange(listToCompare);
-            string woxmlText = XmlHelper.ProcessInvalidXmlCharacters(changedRange.Text);
+            string rangeText = XmlHelper.ProcessInvalidXmlCharacters(changedRange.Text);
 
             // Only the first 10 characters of the range text go into the parameters line, while
             // the full WordOpenXML is written to its own file.
             XElement element = new XElement("element", new XAttribute("parameters", string.Format("{0}|{1}|{2}|{3}@|@",
                 string.Join(",", listToCompare.Select(x => x.Position.Id)), changedRange.StoryType,
-                currentFileName, woxmlText.Substring(0, Math.Min(woxmlText.Length, 10)))));
+                currentFileName, rangeText.Substring(0, Math.Min(rangeText.Length, 10)))));
 
             File.AppendAllText(parametersLogFile, Environment.NewLine + element.ToString());
             File.WriteAllText(currentFileName, changedRange.WordOpenXML, System.Text.Encoding.UTF8);

@@ -36,15 +36,15 @@ namespace Symenex.IQ.Extensions
 
         private XDocument _doc;
 
-        public WordMlRunsReplacer(string s)
+        public WordMlRunsReplacer(string runsXml)
         {
-            var temp = string.Format(TemplatePrefix + "{0}" + TemplatePostfix, s);
+            var wrappedXml = string.Format(TemplatePrefix + "{0}" + TemplatePostfix, runsXml);
             // This overload swaps single characters. Every DocumentIQ.HYPHEN_H becomes the
             // non-breaking hyphen before parsing, so ReplaceNonBreakingHyphen splits at both.
-            temp = temp.Replace(DocumentIQ.HYPHEN_H, '‑');
+            wrappedXml = wrappedXml.Replace(DocumentIQ.HYPHEN_H, NonBreakingHyphen);
             // Keeping whitespace preserves spaces at the edges of w:t text, which
             // SetXmlSpacePreserve tests.
-            _doc = XDocument.Parse(temp, LoadOptions.PreserveWhitespace);
+            _doc = XDocument.Parse(wrappedXml, LoadOptions.PreserveWhitespace);
         }
 
         public void ReplaceNonBreakingHyphen()
@@ -59,19 +59,19 @@ namespace Symenex.IQ.Extensions
                     // Splitting "a‑‑b" gives ["a", "", "b"], which becomes w:t "a", two
                     // w:noBreakHyphen, then w:t "b". Empty pieces yield no w:t, so "‑x" gives a
                     // hyphen element followed by w:t "x".
-                    var sep = t.Value.Split(new[] { NonBreakingHyphen }, StringSplitOptions.None).ToArray();
-                    for (int i = 0; i < sep.Length; i++)
+                    var pieces = t.Value.Split(new[] { NonBreakingHyphen }, StringSplitOptions.None);
+                    for (int i = 0; i < pieces.Length; i++)
                     {
-                        if (sep[i] != string.Empty)
+                        if (pieces[i] != string.Empty)
                         {
-                            var newT = new XElement(Wt, sep[i]);
+                            var newT = new XElement(Wt, pieces[i]);
                             SetXmlSpacePreserve(newT);
                             // Pieces take the original w:t's place, ahead of any siblings that
                             // followed it.
                             t.AddBeforeSelf(newT);
                         }
 
-                        if (i != sep.Length - 1)
+                        if (i != pieces.Length - 1)
                         {
                             t.AddBeforeSelf(new XElement(W + "noBreakHyphen"));
                         }

@@ -94,7 +94,7 @@ namespace Symenex.IQ.Extensions.Tests
         private class Adapter : IgnoredItemListAdapter
         {
             public Adapter(DocumentIQ documentIQ) : base(documentIQ, Ignored, new Factory(), new DocCreator()) { }
-            protected override bool IgnoredItemMatches(IgnoredItem.IgnoredItem ignoredItem, IgnoredItem.IgnoredItem ignoredItem_) { return ignoredItem.Id == ignoredItem_.Id; }
+            protected override bool IgnoredItemMatches(IgnoredItem.IgnoredItem ignoredItem, IgnoredItem.IgnoredItem otherIgnoredItem) { return ignoredItem.Id == otherIgnoredItem.Id; }
             protected override string GetXmlString(IEnumerable<IgnoredItem.IgnoredItem> ignoredTerms) { return IgnoredItemXmlDocCreator.GetXmlDoc(ignoredTerms).OuterXml; }
             protected override string GetXmlString(IgnoredItem.IgnoredItem ignoredItem) { return IgnoredItemXmlDocCreator.GetXmlDoc(ignoredItem).OuterXml; }
         }

@@ -48,7 +48,7 @@ namespace Symenex.IQ.Extensions.AutoSave
                 // repeat call do nothing.
                 if (value == true)
                 {
-                    int intValue = (int)this.wordApp.Options.SaveInterval;
+                    int intValue = this.wordApp.Options.SaveInterval;
                     if (intValue == 0 && intValue != this._intAutoRecoverValue)
                     {
                         this.wordApp.Options.SaveInterval = this._intAutoRecoverValue;
@@ -59,7 +59,7 @@ namespace Symenex.IQ.Extensions.AutoSave
                 {
                     // Keeps the current interval so it can be restored. Switching off twice does
                     // not overwrite it with zero.
-                    int intValue = (int)this.wordApp.Options.SaveInterval;
+                    int intValue = this.wordApp.Options.SaveInterval;
                     if (intValue != 0)
                     {
                         this._intAutoRecoverValue = intValue;
@@ -147,14 +147,14 @@ namespace Symenex.IQ.Extensions.AutoSave
             string fileName = Path.GetFileNameWithoutExtension(wordDoc.Name);
             string filePath = wordDoc.FullName;
 
-            string[] wordFileInfo = Directory.GetFiles(this.autoRecoverPath, prefix + fileName + ".asd");
+            string[] asdFiles = Directory.GetFiles(this.autoRecoverPath, prefix + fileName + ".asd");
             string[] dirPath = Directory.GetDirectories(this.autoRecoverPath, fileName + "*");
 
-            if (wordFileInfo.Length > 0)
+            if (asdFiles.Length > 0)
             {
-                foreach (string fi in wordFileInfo)
+                foreach (string asdFile in asdFiles)
                 {
-                    path = fi;
+                    path = asdFile;
                 }
             }
             else
@@ -183,9 +183,9 @@ namespace Symenex.IQ.Extensions.AutoSave
         }
 
         // Getting File Last Modified Time
-        private DateTime getFileModifiedDate(string dir)
+        private DateTime getFileModifiedDate(string path)
         {
-            FileInfo fileInfo = new FileInfo(@dir);
+            FileInfo fileInfo = new FileInfo(path);
             if (!fileInfo.Exists)
             {
                 return default(DateTime);
@@ -196,7 +196,7 @@ namespace Symenex.IQ.Extensions.AutoSave
         // Getting Lnk File Target Path from Lnk FIle
         private string getLnkTarget(string lnkPath)
         {
-            ShellLink.ShellShortcut shortcut = new ShellLink.ShellShortcut(@lnkPath);
+            ShellLink.ShellShortcut shortcut = new ShellLink.ShellShortcut(lnkPath);
             return shortcut.Path;
         }
 

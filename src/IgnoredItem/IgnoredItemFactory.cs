@@ -48,8 +48,7 @@ namespace Symenex.IQ.Extensions.IgnoredItem
                     var day = Convert.ToInt32(date.Substring(3, 2));
                     var year = Convert.ToInt32(date.Substring(6, 4));
 
-                    dateTime = new DateTime(year, month, day);
-                    return dateTime;
+                    return new DateTime(year, month, day);
                 }
             }
             catch (Exception)

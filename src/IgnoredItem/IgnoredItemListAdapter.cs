@@ -18,7 +18,7 @@ namespace Symenex.IQ.Extensions.IgnoredItem
         protected IgnoredItemFactory IgnoredItemFactory;
         protected Interfaces.IIgnoredItemXmlDocCreator IgnoredItemXmlDocCreator;
         protected readonly string FilterTag;
-        protected abstract bool IgnoredItemMatches(IgnoredItem ignoredItem, IgnoredItem ignoredItem_);
+        protected abstract bool IgnoredItemMatches(IgnoredItem ignoredItem, IgnoredItem otherIgnoredItem);
         protected abstract string GetXmlString(IEnumerable<IgnoredItem> ignoredTerms);
         protected abstract string GetXmlString(IgnoredItem ignoredItem);
         protected IgnoredItemListAdapter(DocumentIQ documentIQ, XNamespace namespaceToUse, IgnoredItemFactory ignoredItemFactory,
