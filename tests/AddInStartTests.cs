@@ -14,7 +14,7 @@ using Word = Microsoft.Office.Interop.Word;
 namespace Symenex.IQ.Extensions.Tests
 {
     /// <summary>
-    /// The start (issue 3): Word loads the add-in, which sets ExtensionWord going on the active
+    /// The start: Word loads the add-in, which sets ExtensionWord going on the active
     /// document. In the coordinator's collection, since the add-in subscribes to the hub's port.
     /// </summary>
     [Collection("Coordinator")]

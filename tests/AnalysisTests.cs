@@ -8,7 +8,7 @@ using Word = Microsoft.Office.Interop.Word;
 namespace Symenex.IQ.Extensions.Tests
 {
     /// <summary>
-    /// The analysis (issue 5): reports, reruns and selecting a result, through ExtensionWord as the
+    /// The analysis: reports, reruns and selecting a result, through ExtensionWord as the
     /// program joins it; then the rules the reports rest on.
     /// </summary>
     public class AnalysisTests

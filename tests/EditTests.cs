@@ -14,7 +14,7 @@ using Word = Microsoft.Office.Interop.Word;
 namespace Symenex.IQ.Extensions.Tests
 {
     /// <summary>
-    /// Edits (issue 6): Word's events, re-reading changed paragraphs, sync on and off, auto-save.
+    /// Edits: Word's events, re-reading changed paragraphs, sync on and off, auto-save.
     /// </summary>
     public class EditTests : IDisposable
     {

@@ -12,7 +12,7 @@ using Word = Microsoft.Office.Interop.Word;
 namespace Symenex.IQ.Extensions.Tests
 {
     /// <summary>
-    /// Linked documents through the coordinator (issue 9): two documents' add-ins, both reachable
+    /// Linked documents through the coordinator: two documents' add-ins, both reachable
     /// through the hub the test starts on a port of its own, link, merge and unmerge their terms.
     /// </summary>
     [Collection("Coordinator")]

@@ -8,7 +8,7 @@ using Xunit;
 namespace Symenex.IQ.Extensions.Tests
 {
     /// <summary>
-    /// The document model (issue 4): TextIQ reads a range's WordOpenXML, DocumentIQ.InsertTextIQ makes
+    /// The document model: TextIQ reads a range's WordOpenXML, DocumentIQ.InsertTextIQ makes
     /// paragraphs, sentences, words and characters of it.
     /// </summary>
     public class DocumentModelTests

@@ -9,7 +9,7 @@ using Word = Microsoft.Office.Interop.Word;
 namespace Symenex.IQ.Extensions.Tests
 {
     /// <summary>
-    /// Replacing a result's text and review comments (issue 7), through ExtensionWord as the
+    /// Replacing a result's text and review comments, through ExtensionWord as the
     /// program joins it; the script controller is a subclass as a script host makes one.
     /// </summary>
     public class ReplaceAndCommentsTests

@@ -15,7 +15,7 @@ using Word = Microsoft.Office.Interop.Word;
 namespace Symenex.IQ.Extensions.Tests
 {
     /// <summary>
-    /// Requests from the model (issue 8): custom XML parts, ignored items, Word information and the
+    /// Requests from the model: custom XML parts, ignored items, Word information and the
     /// script controller, each through DocumentIQ.InformationRequest as ExtensionWord handles it.
     /// </summary>
     public class RequestsTests
@@ -99,9 +99,9 @@ namespace Symenex.IQ.Extensions.Tests
             protected override string GetXmlString(IgnoredItem.IgnoredItem ignoredItem) { return IgnoredItemXmlDocCreator.GetXmlDoc(ignoredItem).OuterXml; }
         }
 
-        private class List : IgnoredItemList
+        private class IgnoredList : IgnoredItemList
         {
-            public List(DocumentIQ documentIQ) : base(new Adapter(documentIQ)) { }
+            public IgnoredList(DocumentIQ documentIQ) : base(new Adapter(documentIQ)) { }
             public override bool ThereIsIgnoredItemInIgnoredItemList(IgnoredItem.IgnoredItem ignoredItem) { return IgnoredItems.Any(i => i.Id == ignoredItem.Id); }
             public override void Delete(IgnoredItem.IgnoredItem ignoredItem) { Delete(ignoredItem.GroupWordsIQ); }
         }
@@ -113,12 +113,12 @@ namespace Symenex.IQ.Extensions.Tests
         {
             ExtensionWord extensionWord = Scanned(new WordApplication());
             List<GroupWordsIQ> listGroups = extensionWord.GetData("TermsUsedNotDefined").Results.Keys.Select(g => g.Children.Keys.First()).ToList();
-            List listIgnored = new List(extensionWord.DocumentIQ);
+            IgnoredList listIgnored = new IgnoredList(extensionWord.DocumentIQ);
             List<IgnoredItem.IgnoredItem> listItems = listGroups.Select(g => new IgnoredItem.IgnoredItem(Guid.NewGuid(), g.Position_Id, DateTime.Now, "user") { GroupWordsIQ = g }).ToList();
             listItems.ForEach(listIgnored.Add);
             listIgnored.Add(listItems[0]);
 
-            List listLoaded = new List(extensionWord.DocumentIQ);
+            IgnoredList listLoaded = new IgnoredList(extensionWord.DocumentIQ);
             listLoaded.LoadIgnoredItems();
             Assert.Equal(listItems.Select(i => i.Id + i.SerializedPositionedParagraphId), listLoaded.IgnoredItems.Select(i => i.Id + i.SerializedPositionedParagraphId));
 

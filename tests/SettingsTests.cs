@@ -12,7 +12,7 @@ using Xunit;
 namespace Symenex.IQ.Extensions.Tests
 {
     /// <summary>
-    /// Settings and recommended settings (issue 10), reached the way the panels reach them: through
+    /// Settings and recommended settings, reached the way the panels reach them: through
     /// an EagleEyeController over ExtensionWord's unit-test constructor and a stand-in document.
     /// </summary>
     public class SettingsTests : IDisposable

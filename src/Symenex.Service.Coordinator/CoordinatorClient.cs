@@ -23,7 +23,7 @@ namespace Symenex.Service.Coordinator
         /// </summary>
         public const string PortSettingName = "SYMENEX_COORDINATOR_PORT";
         public const int DefaultPort = 48620;
-        private const int _intTimeoutMilliseconds = 5000;
+        private const int TimeoutMilliseconds = 5000;
 
         private readonly object _lock = new object();
         private readonly Dictionary<int, CoordinatorData> _dictionaryReplies = new Dictionary<int, CoordinatorData>();
@@ -55,7 +55,7 @@ namespace Symenex.Service.Coordinator
         public bool Subscribe(Application application, Operation operation)
         {
             CoordinatorData coordinatorData = new CoordinatorData { TargetApplication = application, TargetOperation = operation };
-            return Request("SUB", coordinatorData, _intTimeoutMilliseconds) != null;
+            return Request("SUB", coordinatorData, TimeoutMilliseconds) != null;
         }
 
         public void Unsubscribe(Application application, Operation operation)
@@ -76,7 +76,7 @@ namespace Symenex.Service.Coordinator
         /// </summary>
         public void SendCoordinatorEvent(ref CoordinatorData coordinatorData)
         {
-            CoordinatorData coordinatorDataReply = Request("SEND", coordinatorData, 2 * _intTimeoutMilliseconds);
+            CoordinatorData coordinatorDataReply = Request("SEND", coordinatorData, 2 * TimeoutMilliseconds);
             if (coordinatorDataReply != null)
             {
                 coordinatorData.Data = coordinatorDataReply.Data;

@@ -24,7 +24,7 @@ namespace Stubs.Coordinator
     {
         public const string PortSettingName = "SYMENEX_COORDINATOR_PORT";
         public const int DefaultPort = 48620;
-        private const int _intTimeoutMilliseconds = 4000;
+        private const int TimeoutMilliseconds = 4000;
 
         private readonly object _lock = new object();
         private readonly List<TcpClient> _listConnections = new List<TcpClient>();
@@ -165,7 +165,7 @@ namespace Stubs.Coordinator
                     listIds.Add(++_intLastId);
                     Write(tcpClient, "ASK", new Message { Id = _intLastId, Application = message.Application, Operation = message.Operation, TargetId = message.TargetId, Data = message.Data });
                 }
-                DateTime dateTimeDeadline = DateTime.UtcNow.AddMilliseconds(_intTimeoutMilliseconds);
+                DateTime dateTimeDeadline = DateTime.UtcNow.AddMilliseconds(TimeoutMilliseconds);
                 for (int i = 0; i < listIds.Count; i++)
                 {
                     Message messageAnswer;
